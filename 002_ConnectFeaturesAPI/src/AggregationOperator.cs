@@ -1,0 +1,11 @@
+namespace Connect.Features.API
+{
+    public enum AggregationOperator
+    {
+        Max,
+        Min,
+        GeoBounds,
+        Count,
+        Distinct
+    }
+}

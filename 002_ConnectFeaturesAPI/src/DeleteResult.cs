@@ -1,0 +1,7 @@
+namespace Connect.Features.API
+{
+    public class DeleteResult
+    {
+        public DeletedFeatureStatus[] DeletedStatuses { get; set; }
+    }
+}

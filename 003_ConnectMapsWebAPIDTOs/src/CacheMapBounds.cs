@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Connect.Maps.WebAPI.DTOs
+{
+    public class CacheMapBounds
+    {
+        public double wgs84LatitudeNorth { get; set; }
+        public double wgs84LatitudeSouth { get; set; }
+        public double wgs84LongitudeEast { get; set; }
+        public double wgs84LongitudeWest { get; set; }
+        public string ZoomLevel { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Single member DeletedTemplatePublications with value 0, which is also the default.
+ */
+namespace Connect.Maps.WebAPI.DTOs.Enums
+{
+    public enum GeoTemplatePublicationIncludeType
+    {
+        DeletedTemplatePublications
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Numbered 1 to 3, so 0 matches no member; the trailing comma changes nothing.
+ */
+namespace Connect.Maps.WebAPI.DTOs.Enums
+{
+    public enum InternetServerType
+    {
+        Direct = 1,
+        Ntrip = 2,
+        Rtx = 3,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Connect.Maps.WebAPI.DTOs.ExpressionTokens
+{
+    public abstract class GeoExpressionTokenBase
+    {
+        public GeoExpressionTokenBase PreviousToken { get; set; }
+    }
+}

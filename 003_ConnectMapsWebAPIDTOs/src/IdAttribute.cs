@@ -1,0 +1,9 @@
+using System;
+
+namespace Connect.Maps.WebAPI.DTOs
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class IdAttribute : Attribute
+    {
+    }
+}

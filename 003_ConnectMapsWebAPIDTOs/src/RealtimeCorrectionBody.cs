@@ -1,0 +1,44 @@
+using Connect.Maps.WebAPI.DTOs.Enums;
+
+namespace Connect.Maps.WebAPI.DTOs
+{
+    public class RealtimeCorrectionBody
+    {
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public SourceType SourceType1 { get; set; }
+
+        public bool SourceType2IsSbas { get; set; }
+
+        public BaseType BaseType { get; set; }
+
+        public int? DatumSystemId { get; set; }
+
+        public string DatumComponentId { get; set; }
+
+        public InternetServerType InternetServerType { get; set; }
+        public string InternetUrl { get; set; }
+        public int? InternetPort { get; set; }
+        public string InternetUsername { get; set; }
+        public string InternetPassword { get; set; }
+
+
+        public string NtripSettingsString { get; set; }
+
+        public string SerialPortComPort { get; set; }
+
+        public int SerialPortBaudRate { get; set; }
+
+        public int SerialPortDataBits { get; set; }
+
+        public int SerialPortStopBits { get; set; }
+
+        public SerialPortParity SerialPortParity { get; set; }
+    }
+
+
+
+
+}

@@ -1,0 +1,8 @@
+using Connect.Maps.WebAPI.DTOs.Base;
+
+namespace Connect.Maps.WebAPI.DTOs.Responses
+{
+    public class GeoDataUpdateJobs : GeoResourceList<GeoDataUpdateJob>
+    {
+    }
+}

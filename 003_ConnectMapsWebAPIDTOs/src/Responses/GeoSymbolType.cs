@@ -1,0 +1,8 @@
+namespace Connect.Maps.WebAPI.DTOs.Responses
+{
+    public enum GeoSymbolType
+    {
+        Point = 1,
+        Line = 2
+    }
+}

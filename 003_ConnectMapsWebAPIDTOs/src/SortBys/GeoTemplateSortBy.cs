@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Linq;
+using Connect.Maps.Utilities.Extensions;
+using Connect.Maps.WebAPI.DTOs.Filters;
+
+namespace Connect.Maps.WebAPI.DTOs.SortBys
+{
+    public class GeoTemplateSortBy : GeoSortByBase
+    {
+        private static readonly IReadOnlyCollection<string> FieldNames = EnumX
+                .FilterByAttribute<GeoTemplateFilter.Fields, SortByAttribute>()
+                .Select(f => f.ToString())
+                .ToArray();
+
+        public GeoTemplateSortBy() : base(FieldNames)
+        {
+        }
+    }
+}

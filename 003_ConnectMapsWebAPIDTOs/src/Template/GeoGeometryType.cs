@@ -1,0 +1,9 @@
+namespace Connect.Maps.WebAPI.DTOs.Template
+{
+    public enum GeoGeometryType
+    {
+        Point = 1,
+        Line = 2,
+        Area = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fusion.Features.Panels {
+    public enum LayoutPanelVisibilityToggleMode {
+        Disabled,
+        SelectedOnly,
+        AllLayoutPanels,
+    }
+}

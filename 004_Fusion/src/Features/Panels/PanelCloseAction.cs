@@ -1,0 +1,6 @@
+namespace Fusion.Features.Panels {
+    public enum PanelCloseAction {
+        Close,
+        CloseAndDock,
+    }
+}

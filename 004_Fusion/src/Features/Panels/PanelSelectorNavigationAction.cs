@@ -1,0 +1,6 @@
+namespace Fusion.Features.Panels {
+    public enum PanelSelectorNavigationAction {
+        Replace,
+        ToggleVisibility,
+    }
+}

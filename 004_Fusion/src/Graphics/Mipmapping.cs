@@ -1,0 +1,7 @@
+namespace Fusion.Graphics {
+    public enum Mipmapping {
+        None,
+        Nearest,
+        Linear,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Fusion.Graphics {
+    public enum Wrapping {
+        None,
+        Repeat,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Fusion {
+    public enum InvokeIn {
+        Default,
+        Background,
+        DomainLogic,
+        UI,
+    }
+}

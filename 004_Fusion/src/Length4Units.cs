@@ -1,0 +1,7 @@
+namespace Fusion {
+    public enum Length4Units {
+        Millimeter,
+        Centimeter,
+        Inch
+    }
+}

@@ -1,0 +1,11 @@
+namespace Fusion {
+    public enum MassUnit {
+        Kilogram,
+        Tonne,
+        Pound,
+        ShortTon,
+        Ounce,
+        Milligram,
+        Gram,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fusion {
+    public enum RatioUnit {
+        None,
+        Percent,
+        Permille,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fusion {
+    public enum RoundingMode {
+        Nearest,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,17 @@
+/*
+ * Returns the largest bound value, skipping nulls. All-null or no values give null.
+ */
+using System;
+using System.Linq;
+using System.Windows;
+
+namespace Fusion.UI
+{
+  public class ConvertDoublesToMax : MultiValueConverter<double?, double?>
+  {
+    public override double? Convert(double?[] values, object parameter, System.Globalization.CultureInfo culture)
+    {
+      return values.Max();
+    }
+  }
+}

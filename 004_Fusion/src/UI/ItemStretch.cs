@@ -1,0 +1,7 @@
+namespace Fusion.UI {
+    public enum ItemStretch {
+        None,
+        Uniform,
+        UniformStretchToFit,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Fusion.UI {
+    public enum OnParseFailure {
+        UseZero,
+        UsePreviousValue,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fusion {
+    public enum WarpingUnit {
+        Millimeter,
+        Centimeter,
+        Inch,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brimeto.Geospatial.Cscm.Serializers
+{
+    internal enum DisplacementModelPosition
+    {
+        unknown,
+        first,
+        end
+    }
+}
