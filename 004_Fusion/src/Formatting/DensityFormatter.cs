@@ -8,7 +8,7 @@ namespace Fusion.Formatting {
 
         const double NewtonsInKilogram = 9.80665002864;
         const double KilonewtonsInKilogram = .00980665002864;
-        const double PoundsPerSquareFootInKilogramsPerSquareMeter = 0.204816;
+        const double PoundsPerCubicFootInKilogramsPerCubicMeter = 0.028316846592 / 0.45359237;
 
         public DensityFormatter() : this(DensityUnit.KilogramsPerCubicMeter) {}
         public DensityFormatter(DensityUnit unit) : this(unit, unit) {}
@@ -27,7 +27,7 @@ namespace Fusion.Formatting {
                 case DensityUnit.KilonewtonsPerCubicMeter:
                     return (value*KilonewtonsInKilogram).ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.KilonewtonsPerCubicMeter;
                 case DensityUnit.PoundForcePerCubicFoot:
-                    return (value*PoundsPerSquareFootInKilogramsPerSquareMeter).ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.PoundForcePerCubicFoot;
+                    return (value*PoundsPerCubicFootInKilogramsPerCubicMeter).ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.PoundForcePerCubicFoot;
                 default:
                     throw new ArgumentException("DensityUnit");
             }
@@ -40,7 +40,8 @@ namespace Fusion.Formatting {
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value)) {
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed) {
                 var unitText = match.Groups[3].Value;
                 if (unitText == symbols.TonsPerCubicMeter) {
                     value = ConvertValue(value, DensityUnit.TonsPerCubicMeter);
@@ -56,7 +57,7 @@ namespace Fusion.Formatting {
 
             } 
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, DensityUnit densityUnit) {
@@ -68,7 +69,7 @@ namespace Fusion.Formatting {
                 case DensityUnit.KilonewtonsPerCubicMeter:
                     return value / KilonewtonsInKilogram;
                 case DensityUnit.PoundForcePerCubicFoot:
-                    return value / PoundsPerSquareFootInKilogramsPerSquareMeter;
+                    return value / PoundsPerCubicFootInKilogramsPerCubicMeter;
             }
             return value;
         }

@@ -6,7 +6,7 @@ namespace Fusion.Formatting {
         public static readonly string NamePrefix = "Length4Formatter.";
         public static Length4Formatter Default = new Length4Formatter();
 
-        const double In4InMm4 = 0.15748031496;
+        const double In4InMm4 = 1 / (25.4 * 25.4 * 25.4 * 25.4);
 
         public Length4Formatter() : this(Length4Units.Millimeter) {}
         public Length4Formatter(Length4Units unit) : this(unit, unit) {}
@@ -35,7 +35,8 @@ namespace Fusion.Formatting {
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value)) {
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed) {
                 var unitText = match.Groups[3].Value;
                 if (unitText == symbols.Length4Centimeter) {
                     value = ConvertValue(value, Length4Units.Centimeter);
@@ -44,7 +45,7 @@ namespace Fusion.Formatting {
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, Length4Units length4Units) {

@@ -500,12 +500,12 @@ namespace Fusion.Formatting
                 builder.Append(feet.ToString(FormatProvider)).Append("'");
             }
 
-            if (intPartInch > 0 || symbols.InchSymbolPlacement == InchSymbolPlacement.First)
+            if (intPartInch > 0 || symbols.InchSymbolPlacement == InchSymbolPlacement.AfterInches)
             {
                 if (feet > 0) builder.Append(symbols.SeparatorBetweenFeetAndInches);
 
                 builder.Append(intPartInch.ToString(FormatProvider));
-                if (symbols.InchSymbolPlacement == InchSymbolPlacement.First || fractionalNumerator == 0) builder.Append('"');
+                if (symbols.InchSymbolPlacement == InchSymbolPlacement.AfterInches || fractionalNumerator == 0) builder.Append('"');
                 if (fractionalNumerator > 0)
                 {
                     if (symbols.InchSymbolPlacement == InchSymbolPlacement.AfterFractions && symbols.SeparatorBetweenInchesAndFractions.Length == 0)

@@ -33,7 +33,8 @@ namespace Fusion.Formatting {
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value)) {
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed) {
                 var unitText = match.Groups[3].Value;
                 if (unitText == symbols.Percent || unitText == symbols.Permille) {
                     value = ConvertValue(value, unitText == symbols.Percent ? RatioUnit.Percent : RatioUnit.Permille);
@@ -43,7 +44,7 @@ namespace Fusion.Formatting {
 
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, RatioUnit ratioUnit) {

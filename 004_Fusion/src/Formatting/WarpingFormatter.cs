@@ -7,7 +7,7 @@ namespace Fusion.Formatting {
         public static readonly string NamePrefix = "WarpingFormatter.";
         public static WarpingFormatter Default = new WarpingFormatter();
 
-        const double In6InMm6 = 0.2362206;
+        const double In6InMm6 = 1 / (25.4 * 25.4 * 25.4 * 25.4 * 25.4 * 25.4);
 
         public WarpingFormatter() : this(WarpingUnit.Millimeter) {}
         public WarpingFormatter(WarpingUnit unit) : this(unit, unit) {}
@@ -37,7 +37,8 @@ namespace Fusion.Formatting {
             value = double.NaN;
 
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out value)) {
+            var parsed = match.Success && TryParseDouble(match.Groups[1].Value, out value);
+            if (parsed) {
                 var unitText = match.Groups[3].Value;
                 if (unitText == symbols.WarpingCentimeter) {
                     value = ConvertValue(value, WarpingUnit.Centimeter);
@@ -46,7 +47,7 @@ namespace Fusion.Formatting {
                 }
             }
 
-            return match.Success;
+            return parsed;
         }
 
         private double ConvertValue(double value, WarpingUnit warpingUnit) {
