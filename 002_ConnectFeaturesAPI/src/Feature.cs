@@ -1,4 +1,4 @@
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using NetTopologySuite.CoordinateSystems;
 using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ namespace Connect.Features.API
     {
         public string Id { get; set; }
         public string Type => "Feature";
-        public IGeometry Geometry { get; set; }
+        public Geometry Geometry { get; set; }
         public IDictionary<string, object> Properties { get; set; }
         public ICRSObject Crs { get; set; }
         public IDictionary<string, object> Metadata { get; set; }

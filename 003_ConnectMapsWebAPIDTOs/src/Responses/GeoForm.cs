@@ -1,5 +1,5 @@
 using Connect.Maps.WebAPI.DTOs.Base;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using NetTopologySuite.CoordinateSystems;
 using System.Collections.Generic;
 
@@ -7,7 +7,7 @@ namespace Connect.Maps.WebAPI.DTOs.Responses
 {
     public class GeoForm : GeoResource
     {
-        public IGeometry Geometry { get; set; }
+        public Geometry Geometry { get; set; }
         public IDictionary<string, object> Properties { get; set; }
         public IDictionary<string, object> Metadata { get; set; }
         public IDictionary<string, object> Schema { get; set; }

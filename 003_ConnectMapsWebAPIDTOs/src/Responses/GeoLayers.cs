@@ -1,6 +1,4 @@
 using Connect.Maps.WebAPI.DTOs.Base;
-using Connect.Maps.WebAPI.DTOs.GeoServicesREST;
-using Connect.Maps.WebAPI.DTOs.Symbology;
 
 namespace Connect.Maps.WebAPI.DTOs.Responses
 {

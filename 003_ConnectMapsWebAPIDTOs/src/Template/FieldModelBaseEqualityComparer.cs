@@ -35,7 +35,7 @@ namespace Connect.Maps.WebAPI.DTOs.Template
         public override bool Equals(FieldModelBase x, FieldModelBase y)
         {
             var equal = base.Equals(x, y);
-            if (!equal)
+            if (!equal || x.Type != y.Type)
             {
                 return false;
             }
