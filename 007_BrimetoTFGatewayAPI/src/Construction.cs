@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace Brimeto.TFGateway.API
 {
+    [Newtonsoft.Json.JsonConverter(typeof(ConstructionConverter))]
     public abstract class Construction
     {
         public string Id

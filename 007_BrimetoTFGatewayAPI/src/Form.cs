@@ -103,7 +103,7 @@ namespace Brimeto.TFGateway.API
         /// <summary>
         /// The shared store behind every typed accessor; it may be null until SetMetadata creates
         /// it. Values read from JSON arrive as Json.NET's own types, for example whole numbers as
-        /// boxed long and dates as DateTime, and GetMetdata casts them without conversion.
+        /// boxed long and dates as DateTime, and GetMetdata converts them to the type asked for.
         /// </summary>
         public IDictionary<string, object> Metadata
         {
@@ -291,7 +291,7 @@ namespace Brimeto.TFGateway.API
         }
 
         /// <summary>
-        /// Reading needs a boxed DateTime under the key; a date stored as a string fails the cast.
+        /// Reading needs a DateTime under the key, or a string that converts to one.
         /// </summary>
         [JsonIgnore]
         public DateTime? LastChangeUtc
@@ -552,8 +552,8 @@ namespace Brimeto.TFGateway.API
         }
 
         /// <summary>
-        /// Nullable long with optional true: setting null removes the key, and a stored value must
-        /// be a boxed long to read back.
+        /// Nullable long with optional true: setting null removes the key, and a stored number of
+        /// another type is converted to long on reading.
         /// </summary>
         [JsonIgnore]
         public long? IntegrationArcGisObjectId
@@ -594,10 +594,13 @@ namespace Brimeto.TFGateway.API
         /// </summary>
         public T GetMetdata<T>(string key)
         {
-            // The cast is an unboxing or reference cast with no conversion. A boxed double read as
-            // double? works, a boxed long read as int throws InvalidCastException, and a stored
-            // null read as a non-nullable T throws NullReferenceException.
-            return Metadata == null || !Metadata.ContainsKey(key) ? default : (T)Metadata[key];
+            if (Metadata == null || !Metadata.ContainsKey(key)) return default;
+            // A value of another type is converted to T (or to the type under a Nullable T), since
+            // Json.NET reads whole numbers as boxed long. A stored null read as a non-nullable T
+            // throws NullReferenceException.
+            var value = Metadata[key];
+            if (value != null && !(value is T)) value = Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            return (T)value;
         }
 
         /// <summary>

@@ -4,6 +4,7 @@
  */
 namespace Brimeto.TFGateway.API
 {
+    [Newtonsoft.Json.JsonConverter(typeof(GeometryConverter))]
     public abstract class Geometry
     {
         public abstract GeometryType Type

@@ -1,0 +1,10 @@
+/*
+ * The state of a project.
+ */
+namespace Brimeto.TFGateway.API
+{
+    public enum ProjectStatus
+    {
+        Active
+    }
+}
