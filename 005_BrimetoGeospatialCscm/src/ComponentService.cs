@@ -82,7 +82,7 @@ namespace Brimeto.Geospatial.Cscm
       {
          return dbContext.ComponentAliasTable.Where(aa =>
             (string.IsNullOrEmpty(componentType.ToString()) || aa.ComponentType == componentType.ToString())
-            && (string.IsNullOrEmpty(aa.ComponentID) || aa.ComponentID == componentID)).ToList();
+            && (string.IsNullOrEmpty(componentID) || aa.ComponentID == componentID)).ToList();
       }
 
       /// <summary>
@@ -421,6 +421,19 @@ namespace Brimeto.Geospatial.Cscm
          // Only insert components that we are not updating.
          var inserts = components.Except(components.Where(c => updatees.Select(u => u.ComponentID).Contains(c.ComponentID)));
 
+         foreach (var updatee in updatees)
+         {
+            var match = components.Last(cc => cc.ComponentID == updatee.ComponentID);
+            updatee.Name = match.Name;
+            updatee.ParentID = match.ParentID;
+            updatee.ComponentJSON = match.AsJson;
+            updatee.Scope = this.ComponentFilter?.ComponentScope ?? updatee.Scope;
+            updatee.Status = this.ComponentFilter?.ComponentStatus ?? updatee.Status;
+            updatee.ModifiedOn = dateTimeNow.Now;
+            updatee.ModifiedBy = modifiedBy;
+            updatee.Comment = comment;
+         }
+
          if (inserts.Any())
          {
             var record = new List<Component>();
@@ -528,9 +541,11 @@ namespace Brimeto.Geospatial.Cscm
             dbContext.DatabaseInfoTable.Add(versionInfo);
          else
          {
-            versionInfo.ModifiedOn = dateTimeNow.Now;
-            versionInfo.ModifiedBy = modifiedBy;
-            versionInfo.Comment = comment;
+            exists.Version = versionInfo.Version;
+            exists.DatabaseVersion = versionInfo.DatabaseVersion;
+            exists.ModifiedOn = dateTimeNow.Now;
+            exists.ModifiedBy = modifiedBy;
+            exists.Comment = comment;
          }
 
          return 1 == dbContext.SaveChanges();

@@ -19,7 +19,11 @@ namespace Brimeto.Geospatial.Cscm.ObjectModel
         /// <summary>
         /// If flag set, will limit components to the geospatial map context.
         /// </summary>
-        Geospatial_Maps = 0x0002
+        Geospatial_Maps = 0x0002,
+        /// <summary>
+        /// Both contexts: a global component passes either scope filter.
+        /// </summary>
+        Global = Geospatial_Positions | Geospatial_Maps
 #pragma warning disable 1591
     }
 #pragma warning restore 1591

@@ -28,7 +28,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                 AddAttribute("databaseVersion", vi.DatabaseVersion.ToString(), root);
                 AddAttribute("lastSystemID", "999", root);
                 AddAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance", root);
-                AddAttribute("xsi:noNamespaceSchemaLocation", "CoordSystemDBSchema-1.2.xsd", root);
+                AddAttribute("xsi:noNamespaceSchemaLocation", "CoordSystemDBSchema-1.2.xsd", root, "http://www.w3.org/2001/XMLSchema-instance");
 
                 // Ellipsoids
                 XmlElement e = doc.CreateElement("Ellipsoids"); root.AppendChild(e);
@@ -74,7 +74,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                     foreach (String p in dt.Parameters.Keys)
                         AddSimpleNode(p, dt.Parameters[p], x);
 
-                    var ca = ea.FirstOrDefault(a => a.ComponentID == dt.ComponentID);
+                    var ca = ea.FirstOrDefault(a => a.ComponentID == dt.ComponentID && a.AliasType == ComponentType.DatumTransformation.ToString());
                     if (ca != null)
                         AddSimpleNode("DatumTransfoEPSG", ca.AliasCode, x);
 
@@ -142,8 +142,8 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 
                         AddSimpleNode("SouthAzimuth", z.SouthAzimuth ? "true" : "false", zone);
                         AddSimpleNode("GridOrientation", z.GridOrientation.ToString(), zone);
-                        AddSimpleNode("HorizontalUnits", z.HorizontalUnits.ToString(), zone);
-                        AddSimpleNode("VerticalUnits", z.VerticalUnits.ToString(), zone);
+                        AddSimpleNode("HorizontalUnits", GetCsdUnit(z.HorizontalUnits), zone);
+                        AddSimpleNode("VerticalUnits", GetCsdUnit(z.VerticalUnits), zone);
 
                         if (z.Extents != null)
                         {
@@ -208,11 +208,28 @@ namespace Brimeto.Geospatial.Cscm.Serializers
         /// <summary>
         /// Add element's attributes.
         /// </summary>
-        private void AddAttribute(string name, string value, XmlElement parent)
+        private void AddAttribute(string name, string value, XmlElement parent, string namespaceURI = null)
         {
-            XmlAttribute attr = parent.OwnerDocument.CreateAttribute(name);
+            XmlAttribute attr = namespaceURI == null ? parent.OwnerDocument.CreateAttribute(name) : parent.OwnerDocument.CreateAttribute(name, namespaceURI);
             attr.Value = value;
             parent.Attributes.Append(attr);
+        }
+
+        /// <summary>
+        /// The CSD name of a unit, as CsdXmlReader.GetLinearUnit reads it.
+        /// </summary>
+        private string GetCsdUnit(LinearUnit unit)
+        {
+            switch (unit)
+            {
+                case LinearUnit.Metre: return "Metres";
+                case LinearUnit.USSurveyFoot: return "USSurveyFeet";
+                case LinearUnit.InternationalFoot: return "InternationalFeet";
+                case LinearUnit.InternationalChain: return "Chains";
+                case LinearUnit.GermanLegalMetre: return "NamibianMetres";
+                case LinearUnit.InternationalYard: return "Yards";
+                default: return unit.ToString();
+            }
         }
 
         private string ToDMS(double angle)

@@ -2,8 +2,8 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 {
     internal enum DisplacementModelPosition
     {
-        unknown,
-        first,
-        end
+        None,
+        From,
+        To
     }
 }

@@ -2,7 +2,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers.Csib
 {
     internal enum ProjectionType
     {
-        NO_PRJ		= 0,
+        NULL_PRJ	= 0,
         ALBERS_PRJ	= 1,
         CAS_PRJ		= 2,
         KROVAK_PRJ	= 3,
