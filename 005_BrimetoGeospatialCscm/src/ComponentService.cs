@@ -835,6 +835,9 @@ namespace Brimeto.Geospatial.Cscm
                {
                   var gmlPolygon = File.ReadAllText(filePath);
                   var extents = epoch.First().Extents;
+                  // The area is named by its source id, and only datums whose area was stored point at it.
+                  foreach (var d in epoch)
+                     d.Extents.AreaID = extents.SourceID;
                   aois.Add(new AreaOfInterest { Name = extents.AreaName, AreaID = extents.AreaID, GMLPolygon = gmlPolygon });
                }
             }

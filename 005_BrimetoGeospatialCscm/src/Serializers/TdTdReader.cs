@@ -114,9 +114,9 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                                 var ca = new ComponentAlias
                                 {
                                     ComponentID = datum.ComponentID,
-                                    ComponentType = ComponentType.Ellipsoid.ToString(),
+                                    ComponentType = ComponentType.Datum.ToString(),
                                     AliasAuthority = authority.ToString(),
-                                    AliasType = ComponentType.Ellipsoid.ToString(),
+                                    AliasType = ComponentType.Datum.ToString(),
                                     AliasID = Component.CreateID(authority, readString)
                                 };
                                 Aliases.Add(ca);

@@ -160,7 +160,7 @@ namespace Brimeto.Geospatial.Cscm.Utils
                             Lat = lat
                         });
                         // A new piece starts at the same latitude on the opposite side, so both
-                        // cut points share that latitude.
+                        // cut points share that latitude, and goes on with the vertex past the cut.
                         thisSegment = new List<LatLon>();
                         thisOne.Add(thisSegment);
                         thisSegment.Add(new LatLon()
@@ -168,6 +168,7 @@ namespace Brimeto.Geospatial.Cscm.Utils
                             Lon = (polygon.Coordinates[ii].Lon > 0) ? (+180) : (-180),
                             Lat = lat
                         });
+                        thisSegment.Add(polygon.Coordinates[ii]);
                     }
                     else
                     {
