@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Fusion.MGS;
-using Fusion.Legacy;
 using System.Collections.Concurrent;
 using System.Windows;
 using Fusion;
@@ -22,11 +20,7 @@ using System.Collections.ObjectModel;
 using System.Net.Http;
 using WinForms = System.Windows.Forms;
 using WPF = System.Windows;
-using Fusion.MGS.Unsupported;
 using System.Xml.Serialization;
-using SolmeZa.AdVanced.Data;
-using SolmeZa.AdVanced.Fuel;
-using SolmeZa.AdVanced.XDI;
 
 
 namespace Fusion

@@ -21,7 +21,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Fusion.MGS;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Net;
@@ -32,9 +31,6 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using WinForms = System.Windows.Forms;
 using WPF = System.Windows;
-using SolmeZa.AdVanced.Data;
-using SolmeZa.AdVanced.Fuel;
-using SolmeZa.AdVanced.XDI;
 using System.Windows.Threading;
 
 

@@ -140,7 +140,7 @@ namespace Fusion.Models
         /// </returns>
         public override string ToString()
         {
-            return FormatInvariant("{0} {1}", EntityType, Identifier);
+            return "{0} {1}".FormatInvariant(EntityType, Identifier);
         }
 
         [Obsolete("This is part of the internal model API. Do not use!")]

@@ -115,7 +115,7 @@ namespace Fusion.Models
         /// </returns>
         public override string ToString()
         {
-            return FormatInvariant("EntityGroup {0}", Identifier);
+            return "EntityGroup {0}".FormatInvariant(Identifier);
         }
 
         [Obsolete("This is part of the internal model API. Do not use!")]

@@ -385,7 +385,7 @@ namespace Fusion.Models
         /// </returns>
         public override string ToString()
         {
-            return FormatInvariant("Model {0}", Identifier);
+            return "Model {0}".FormatInvariant(Identifier);
         }
 
         private static int CheckCount(BinaryReader reader, int count)

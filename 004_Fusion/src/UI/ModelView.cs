@@ -451,7 +451,7 @@ namespace Fusion.UI
 
                 this.program.SetUniform("Color", material.Color);
                 this.program.SetUniform("Lighting", material.EnableLighting);
-                this.program.Use(opaque ? Blend.Opaque : Blend.Alpha, material.DoubleSided ? Cull.None : Cull.Normal, opaque ? Depth.ReadWrite : Depth.Read);
+                this.program.Use(opaque ? Blend.None : Blend.Alpha, material.DoubleSided ? Cull.None : Cull.BackFaces, opaque ? Depth.Test | Depth.Write : Depth.Test);
 
                 foreach (Geometry buffer in group)
                 {
