@@ -4,7 +4,7 @@ namespace Fusion.UI
 {
     public class BorderGrip : Grip
     {
-        public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(BorderGrip), new PropertyMetadata(null));
+        public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(BorderGrip), new PropertyMetadata(default(CornerRadius)));
 
         static BorderGrip()
         {

@@ -1,5 +1,5 @@
 /*
- * Maps false to a hidden state, and true or null to Visible.
+ * Maps true to a hidden state, and false or null to Visible.
  */
 namespace Fusion.UI
 {
@@ -14,8 +14,8 @@ namespace Fusion.UI
     public override Visibility Convert(bool? value, object parameter, System.Globalization.CultureInfo culture)
     {
       // The hidden state is the parameter when it is a Visibility value, otherwise Collapsed. Null
-      // does not equal false, so it shows.
-      return (value == false) ? ((parameter is Visibility) ? (Visibility)parameter : Visibility.Collapsed) : Visibility.Visible;
+      // does not equal true, so it shows.
+      return (value == true) ? ((parameter is Visibility) ? (Visibility)parameter : Visibility.Collapsed) : Visibility.Visible;
     }
 
     public override bool? ConvertBack(Visibility value, object parameter, System.Globalization.CultureInfo culture)

@@ -192,7 +192,7 @@ namespace Fusion.UI
 					var activeborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.Active"];
 					var activeUpborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.ActiveUp"];
 
-					if (currentRelativePoint.Y > screen.Bounds.Height)
+					if (currentRelativePoint.Y > screen.Bounds.Bottom)
 					{
 						border.BorderThickness = activeborderThickness;
 						if (wrappingBorder != null)
@@ -252,7 +252,7 @@ namespace Fusion.UI
 				var activeborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.Active"];
 				var activeUpborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.ActiveUp"];
 
-				if (currentRelativePoint.Y > screen.Bounds.Height)
+				if (currentRelativePoint.Y > screen.Bounds.Bottom)
 				{
 					popupBorder.BorderThickness = activeborderThickness;
 					searchBox.BorderThickness = activeUpborderThickness;
@@ -1258,7 +1258,7 @@ namespace Fusion.UI
 			typeof(Extensions),
 			new PropertyMetadata(Double.NaN));
 
-		public static double GetDesiredWidth(DependencyObject element)
+		public static double GetDesiredWidth(this DependencyObject element)
 		{
 			return (double)element.GetValue(DesiredWidthProperty);
 		}
@@ -1274,7 +1274,7 @@ namespace Fusion.UI
 			typeof(Extensions),
 			new PropertyMetadata(Double.NaN));
 
-		public static double GetDesiredHeight(DependencyObject element)
+		public static double GetDesiredHeight(this DependencyObject element)
 		{
 			return (double)element.GetValue(DesiredHeightProperty);
 		}

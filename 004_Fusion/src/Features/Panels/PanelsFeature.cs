@@ -334,7 +334,7 @@ namespace Fusion.Features.Panels
                 var publishedViews = Host.UI.PublishedViews.Where(publishedView => publishedView.GetMetadata<string>("Panel.Location", null) != null);
                 foreach(PublishedViewInfo publishedView in publishedViews)
                 {
-                    var view = App.Current.CreateView(publishedView.ViewName);
+                    var view = App.Current.CreateView(publishedView.ViewName, null);
                     if(view == null)
                         continue;
 
@@ -449,7 +449,7 @@ namespace Fusion.Features.Panels
                         // create the panel group placeholder even if the specific panels are invisible
                         var panel = GetLayoutPanel(location);
                         if(panel.HasVisibleItems)
-                            panel.FixedSize = size;
+                            panel.FixedSize = size ?? Double.NaN;
                     });
             }
             else

@@ -1,0 +1,6 @@
+using System;
+
+namespace Fusion {
+    public interface ISession : IKeyValueStore {
+    }
+}
