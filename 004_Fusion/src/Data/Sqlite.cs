@@ -53,7 +53,7 @@ namespace Fusion.Data {
                 throw new ArgumentNullException("sql");
 
             VerifyAccess();
-            VerifyResult(Sqlite3.sqlite3_exec(connection, sql, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero));
+            VerifyResult(Sqlite3.sqlite3_exec(connection, Encoding.UTF8.GetBytes(sql + "\0"), IntPtr.Zero, IntPtr.Zero, IntPtr.Zero));
         }
 
         public Statement Prepare(string sql) {
@@ -63,7 +63,8 @@ namespace Fusion.Data {
             VerifyAccess();
 
             IntPtr statement;
-            VerifyResult(Sqlite3.sqlite3_prepare_v2(connection, sql, sql.Length, out statement, IntPtr.Zero));
+            var bytes = Encoding.UTF8.GetBytes(sql);
+            VerifyResult(Sqlite3.sqlite3_prepare_v2(connection, bytes, bytes.Length, out statement, IntPtr.Zero));
 
             return new Statement(this, statement);
         }
@@ -245,10 +246,10 @@ namespace Fusion.Data {
             public static extern IntPtr sqlite3_errmsg16(IntPtr db);
 
             [DllImport("sqlite3", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
-            public static extern int sqlite3_exec(IntPtr db, [MarshalAs(UnmanagedType.LPStr)]string sql, IntPtr callback, IntPtr userData, IntPtr errmsg);
+            public static extern int sqlite3_exec(IntPtr db, byte[] sql, IntPtr callback, IntPtr userData, IntPtr errmsg);
 
             [DllImport("sqlite3", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
-            public static extern int sqlite3_prepare_v2(IntPtr db, [MarshalAs(UnmanagedType.LPStr)]string sql, int numBytes, out IntPtr stmt, IntPtr pzTail);
+            public static extern int sqlite3_prepare_v2(IntPtr db, byte[] sql, int numBytes, out IntPtr stmt, IntPtr pzTail);
 
             [DllImport("sqlite3", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
             public static extern int sqlite3_step(IntPtr stmt);
