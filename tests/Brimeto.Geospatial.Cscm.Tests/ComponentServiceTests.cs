@@ -6,8 +6,8 @@ using Brimeto.Geospatial.Cscm;
 using Brimeto.Geospatial.Cscm.ObjectModel;
 using Brimeto.Geospatial.Cscm.StorageModel;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
+using static Brimeto.Geospatial.Cscm.Tests.Store;
 
 namespace Brimeto.Geospatial.Cscm.Tests {
 	public class ComponentServiceTests : IDisposable {
@@ -15,37 +15,21 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 			public DateTime Now => new DateTime( 2024, 5, 6, 7, 8, 9, DateTimeKind.Utc );
 		}
 
-		static readonly string Csd = File.ReadAllText( Path.Combine( AppContext.BaseDirectory, "Data", "csd.xml" ) );
 		readonly SqliteConnection connection = new SqliteConnection( "Data Source=:memory:" );
 		readonly IComponentService service;
 
 		public ComponentServiceTests() {
 			connection.Open();
-			service = NewService( connection );
+			service = NewService( connection, new FixedNow() );
 		}
 
 		public void Dispose() {
 			connection.Dispose();
 		}
 
-		static IComponentService NewService( SqliteConnection connection ) {
-			var db = new CscmDbContext( new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( connection ).Options );
-			db.EnsureCreated();
-			return new ComponentService( db, new FixedNow() );
-		}
-
-		static Stream Text( string text ) {
-			return new MemoryStream( Encoding.UTF8.GetBytes( text ) );
-		}
-
-		void Import( string csd = null ) {
-			service.UpdateFromCsdXml( Text( csd ?? Csd ), "import", "tester" );
-			service.ComponentFilter = null;
-		}
-
 		[Fact]
 		public void CsdImportStoresComponentsAndAliases() {
-			Import();
+			ImportCsd( service );
 			Assert.Equal( new[] { "International 1924", "WGS 1984" }, service.ListComponents<Ellipsoid>().Select( e => e.Name ).OrderBy( n => n ) );
 			Assert.Equal( 6356911.946127946m, service.GetComponent<Ellipsoid>( "Brimeto:2" ).SemiMinorAxis );
 			var datum = service.GetComponent<Datum>( "Brimeto:120" );
@@ -85,7 +69,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 				}
 				File.WriteAllText( Path.Combine( root, "GmlDictionary.xml" ), GmlDictionary );
 				service.GeodataFilesPath = geodata;
-				Import();
+				ImportCsd( service );
 				var geoid = service.GetComponent<Geoid>( "Brimeto:7" ).Extents;
 				Assert.Equal( new[] { -50.0, -32.0, 165.0, 180.0 }, new[] { geoid.MinLat, geoid.MaxLat, geoid.MinLon, geoid.MaxLon } );
 				var nz = service.GetComponent<Datum>( "Brimeto:120" ).Extents;
@@ -125,12 +109,12 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void CsdDumpImportsAgainToTheSameComponents() {
-			Import();
+			ImportCsd( service );
 			var doc = service.DumpToCsdXml();
 			Assert.NotNull( doc.DocumentElement.GetAttributeNode( "noNamespaceSchemaLocation", "http://www.w3.org/2001/XMLSchema-instance" ) );
 			using( var other = new SqliteConnection( "Data Source=:memory:" ) ) {
 				other.Open();
-				var copy = NewService( other );
+				var copy = NewService( other, new FixedNow() );
 				copy.UpdateFromCsdXml( Text( doc.OuterXml ), "copy", "tester" );
 				copy.ComponentFilter = null;
 				Assert.Equal( Dump( service ), Dump( copy ) );
@@ -149,7 +133,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void QueriesFindComponentsByIdAliasAndParent() {
-			Import();
+			ImportCsd( service );
 			Assert.True( service.UpdateFromAliasCsv( Text( "ESRI,Datum,Datum\nBrimeto:120,D_New_Zealand_1949,ESRI:106272\n" ), "csv", "tester" ) );
 			Assert.Equal( "Brimeto:120", service.GetComponentByAlias<Datum>( "EPSG:6272" ).ComponentID );
 			Assert.Equal( "Brimeto:120", service.GetComponentByAlias<Datum>( "6272" ).ComponentID );
@@ -172,7 +156,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void AliasCsvWithABadLineSavesNothing() {
-			Import();
+			ImportCsd( service );
 			var before = service.ListAliases<Zone>().Count();
 			Assert.False( service.UpdateFromAliasCsv( Text( "EPSG,Zone,CompoundedCS\nBrimeto:301,NZMG + NZVD2016,EPSG:7839\nBrimeto:999,none,EPSG:1\n" ) ) );
 			Assert.False( service.UpdateFromAliasCsv( Text( "EPSG,Zone\nBrimeto:301,NZMG + NZVD2016,EPSG:7839\n" ) ) );
@@ -182,7 +166,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void SavesAndUpdatesKeepStatusScopeAndVersion() {
-			Import();
+			ImportCsd( service );
 			service.ComponentFilter = new ComponentFilter { ComponentStatus = ComponentStatus.Released };
 			Assert.Empty( service.ListComponents<Ellipsoid>() );
 			var wgs = service.GetComponent<Ellipsoid>( "Brimeto:1" );
@@ -219,7 +203,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void ListFilesNamesTheSupportFiles() {
-			Import();
+			ImportCsd( service );
 			Assert.Equal( new[] { "NZGeoid2016.ggf" }, service.ListFiles<Geoid>( "Brimeto:7" ) );
 			Assert.Equal( new[] { "nzgd2kgrid0005.gsb" }, service.ListFiles<DatumTransformation>( "Brimeto:121" ) );
 			Assert.Empty( service.ListFiles<DatumTransformation>( "Brimeto:120" ) );
@@ -229,7 +213,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void UnknownTypeNameInCsdEndsTheReadAtThatComponent() {
-			Import( Csd.Replace( "<Type>NewZealandMapGrid</Type>", "<Type>NewZealandGrid</Type>" ) );
+			ImportCsd( service, Csd.Replace( "<Type>NewZealandMapGrid</Type>", "<Type>NewZealandGrid</Type>" ) );
 			Assert.Empty( service.ListComponents<Zone>() );
 			Assert.Empty( service.ListComponents<ZoneGroup>() );
 			Assert.Equal( 3, service.ListComponents<DatumTransformation>().Count() );

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Text;
 using Brimeto.Geospatial.Cscm;
 using Brimeto.Geospatial.Cscm.ObjectModel;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
+using static Brimeto.Geospatial.Cscm.Tests.Store;
 
 namespace Brimeto.Geospatial.Cscm.Tests {
 	// DumpCSIB shows what it read only on the trace, which all tests share: these run alone.
@@ -24,27 +22,19 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 			public override void WriteLine( string message ) { All.Add( message ); }
 		}
 
-		static readonly string Csd = File.ReadAllText( Path.Combine( AppContext.BaseDirectory, "Data", "csd.xml" ) );
 		readonly SqliteConnection connection = new SqliteConnection( "Data Source=:memory:" );
 		readonly IComponentService service;
 		readonly Lines trace = new Lines();
 
 		public CsibTests() {
 			connection.Open();
-			var db = new CscmDbContext( new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( connection ).Options );
-			db.EnsureCreated();
-			service = new ComponentService( db );
+			service = NewService( connection );
 			Trace.Listeners.Add( trace );
 		}
 
 		public void Dispose() {
 			Trace.Listeners.Remove( trace );
 			connection.Dispose();
-		}
-
-		void Import( string csd = null ) {
-			service.UpdateFromCsdXml( new MemoryStream( Encoding.UTF8.GetBytes( csd ?? Csd ) ), "import", "tester" );
-			service.ComponentFilter = null;
 		}
 
 		// The lines that DumpCSIB traced; a read that fails traces its error last.
@@ -56,7 +46,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void ZoneWithSevenParametersAndGeoidReadsBack() {
-			Import();
+			ImportCsd( service );
 			var read = Dump( service.GetCSIB( "Brimeto:301", "Brimeto:120", "Brimeto:7", null, null ) );
 			Assert.Contains( "names: New Zealand Map Grid, New Zealand Map Grid, NZGD1949", read );
 			Assert.Contains( read, l => l.StartsWith( "ellipsoid: International 1924, 6378388, 296.99999" ) );
@@ -70,7 +60,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void Wgs84WithoutZoneOrGeoidReadsBack() {
-			Import();
+			ImportCsd( service );
 			var read = Dump( service.GetCSIB( null, "Brimeto:1034", null, LinearUnit.USSurveyFoot, null ) );
 			Assert.Contains( "names: , , WGS 1984", read );
 			Assert.Contains( read, l => l.StartsWith( "ellipsoid: WGS 1984, 6378137, 298.25722356" ) );
@@ -82,7 +72,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void DumpRejectsABlobCutShort() {
-			Import();
+			ImportCsd( service );
 			var csib = service.GetCSIB( "Brimeto:301", "Brimeto:120", "Brimeto:7", null, null );
 			Assert.StartsWith( "UNames:", Dump( csib ).Last() );
 			Assert.Equal( "Unable to read beyond the end of the stream.", Dump( csib.Take( csib.Length - 1 ).ToArray() ).Last() );
@@ -90,7 +80,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void ChosenGridTransformationWritesItsGridFile() {
-			Import();
+			ImportCsd( service );
 			var read = Dump( service.GetCSIB( "Brimeto:301", "Brimeto:120", null, LinearUnit.InternationalFoot, LinearUnit.Metre, "Brimeto:121" ) );
 			Assert.Contains( "Grid: nzgd2kgrid0005.gsb, , ", read );
 			Assert.Contains( "units: 4, 0, 3, 0", read );
@@ -99,7 +89,7 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 
 		[Fact]
 		public void UnknownDatumAndTransformationWithoutBlockThrow() {
-			Import( Csd.Replace( "<Type>GridDatum</Type>", "<Type>RtcmDatum</Type>" ) );
+			ImportCsd( service, Csd.Replace( "<Type>GridDatum</Type>", "<Type>RtcmDatum</Type>" ) );
 			Assert.Throws<InvalidOperationException>( () => service.GetCSIB( "Brimeto:301", "Brimeto:999", null, null, null ) );
 			Assert.Throws<NotSupportedException>( () => service.GetCSIB( "Brimeto:301", "Brimeto:120", null, null, null, "Brimeto:121" ) );
 		}

@@ -2,16 +2,14 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Brimeto.Geospatial.Cscm;
 using Brimeto.Geospatial.Cscm.ObjectModel;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
+using static Brimeto.Geospatial.Cscm.Tests.Store;
 
 namespace Brimeto.Geospatial.Cscm.Tests {
 	public class TimeDependentTests : IDisposable {
-		static readonly string Data = Path.Combine( AppContext.BaseDirectory, "Data" );
 		readonly SqliteConnection connection = new SqliteConnection( "Data Source=:memory:" );
 		readonly IComponentService service;
 		readonly string geodata = Directory.CreateTempSubdirectory( "cscm-td" ).FullName;
@@ -42,21 +40,9 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 			Directory.Delete( geodata, true );
 		}
 
-		static IComponentService NewService( SqliteConnection connection ) {
-			var db = new CscmDbContext( new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( connection ).Options );
-			db.EnsureCreated();
-			return new ComponentService( db );
-		}
-
-		static Stream Text( string text ) {
-			return new MemoryStream( Encoding.UTF8.GetBytes( text ) );
-		}
-
 		// Imports the CSD, releases its ellipsoids as a user would, then imports the TDTD.
 		static void Import( IComponentService s, string geodata, string tdtd = null ) {
-			using( var csd = File.OpenRead( Path.Combine( Data, "csd.xml" ) ) )
-				s.UpdateFromCsdXml( csd, "csd", "tester" );
-			s.ComponentFilter = null;
+			ImportCsd( s );
 			var ellipsoids = s.ListComponents<Ellipsoid>().ToArray();
 			s.ComponentFilter = new ComponentFilter { ComponentStatus = ComponentStatus.Released };
 			s.SaveComponents( ellipsoids, "released", "tester" );
