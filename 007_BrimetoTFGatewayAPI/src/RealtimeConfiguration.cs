@@ -1,5 +1,5 @@
 /*
- * A named source of real-time corrections: the server, its mount point and the credentials for it.
+ * A named source of real-time corrections and the server it comes from.
  */
 namespace Brimeto.TFGateway.API
 {
@@ -21,21 +21,6 @@ namespace Brimeto.TFGateway.API
         }
 
         public string Server
-        {
-            set; get;
-        }
-
-        public string MountPoint
-        {
-            set; get;
-        }
-
-        public string Username
-        {
-            set; get;
-        }
-
-        public string Password
         {
             set; get;
         }

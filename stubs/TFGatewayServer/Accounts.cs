@@ -81,12 +81,8 @@ namespace TFGatewayServer {
 			}
 			if( call.Is( "GET", "users/current" ) )
 				return Answer( out result, new UserResponse { User = Clone( caller.User ) } );
-			if( call.Is( "GET", "users/*" ) ) {
-				var account = accounts.FirstOrDefault( a => a.User.Id == call.Args[0] );
-				if( account == null )
-					throw NotFound( "user", call.Args[0] );
-				return Answer( out result, Clone( account.User ) );
-			}
+			if( call.Is( "GET", "users/*" ) )
+				return Answer( out result, Clone( Find( accounts, a => a.User.Id, "user", call.Args[0] ).User ) );
 			return false;
 		}
 

@@ -197,10 +197,7 @@ namespace TFGatewayServer {
 		}
 
 		PathNode FindPath( string id ) {
-			var node = paths.FirstOrDefault( p => p.Id == id );
-			if( node == null )
-				throw NotFound( "path", id );
-			return node;
+			return Find( paths, p => p.Id, "path", id );
 		}
 
 		IEnumerable<PathNode> ChildrenOf( string id ) {
@@ -213,24 +210,15 @@ namespace TFGatewayServer {
 		}
 
 		Project FindProject( string id ) {
-			var project = projects.FirstOrDefault( p => p.Id == id );
-			if( project == null )
-				throw NotFound( "project", id );
-			return project;
+			return Find( projects, p => p.Id, "project", id );
 		}
 
 		LayerRecord FindLayer( string id ) {
-			var layer = layers.FirstOrDefault( l => l.Layer.Id == id );
-			if( layer == null )
-				throw NotFound( "layer", id );
-			return layer;
+			return Find( layers, l => l.Layer.Id, "layer", id );
 		}
 
 		TemplateRecord FindTemplate( string id ) {
-			var template = templates.FirstOrDefault( t => t.Template.Id == id );
-			if( template == null )
-				throw NotFound( "template", id );
-			return template;
+			return Find( templates, t => t.Template.Id, "template", id );
 		}
 
 		// A project with its layers: only their id and name unless full layer details are asked.

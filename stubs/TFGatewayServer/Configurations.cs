@@ -99,17 +99,11 @@ namespace TFGatewayServer {
 		}
 
 		RealtimeConfiguration FindRealtime( string id ) {
-			var configuration = realtimeConfigurations.FirstOrDefault( c => c.Id == id );
-			if( configuration == null )
-				throw NotFound( "real-time configuration", id );
-			return configuration;
+			return Find( realtimeConfigurations, c => c.Id, "real-time configuration", id );
 		}
 
 		PostprocessingRecord FindPostprocessing( string id ) {
-			var record = postprocessingConfigurations.FirstOrDefault( c => c.Configuration.Id == id );
-			if( record == null )
-				throw NotFound( "post-processing configuration", id );
-			return record;
+			return Find( postprocessingConfigurations, c => c.Configuration.Id, "post-processing configuration", id );
 		}
 	}
 }

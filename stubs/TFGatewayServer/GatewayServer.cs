@@ -26,7 +26,7 @@ namespace TFGatewayServer {
 			listener.Prefixes.Add( BaseAddress.AbsoluteUri );
 			paths.Add( new PathNode { Id = Location, Type = "location", Name = Location } );
 			if( sessionsFolder != null )
-				ReadSessions( sessionsFolder );
+				this.sessionsFolder = System.IO.Path.GetFullPath( sessionsFolder );
 		}
 
 		public Uri BaseAddress { get; }
@@ -92,7 +92,7 @@ namespace TFGatewayServer {
 		// Each handler file adds its routes; the first that takes the call answers it.
 		object Route( Call call ) {
 			object result;
-			if( RouteAccounts( call, out result ) || RouteCatalogue( call, out result ) || RouteWork( call, out result ) )
+			if( RouteAccounts( call, out result ) || RouteCatalogue( call, out result ) || RouteTasksAndForms( call, out result ) || RouteSessions( call, out result ) || RouteConfigurations( call, out result ) )
 				return result;
 			throw new GatewayError( HttpStatusCode.NotFound, "No such call: " + call.Method + " " + string.Join( "/", call.Segments ) );
 		}
@@ -107,6 +107,14 @@ namespace TFGatewayServer {
 
 		static GatewayError NotFound( string what, string id ) {
 			return new GatewayError( HttpStatusCode.NotFound, "No " + what + " has the id '" + id + "'" );
+		}
+
+		// The item whose id is the one asked for; none answers that no such item is there.
+		static T Find<T>( IEnumerable<T> items, Func<T, string> idOf, string what, string id ) where T : class {
+			var item = items.FirstOrDefault( i => idOf( i ) == id );
+			if( item == null )
+				throw NotFound( what, id );
+			return item;
 		}
 
 		// One call: its method, the unescaped segments of its path, its query and body.

@@ -1,6 +1,6 @@
 // Stand-in for the gateway service (cannot be had): starts the in-memory gateway on 127.0.0.1 at
 // the port given on the command line and serves until Ctrl+C. The optional second argument names
-// the folder of GNSS sessions it reads at start.
+// the folder it reads its GNSS sessions from.
 using System;
 using System.Threading;
 

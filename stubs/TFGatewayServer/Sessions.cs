@@ -24,10 +24,6 @@ namespace TFGatewayServer {
 		readonly List<SessionRecord> sessions = new List<SessionRecord>();
 		readonly HashSet<string> deletedSessions = new HashSet<string>();
 
-		void ReadSessions( string folder ) {
-			sessionsFolder = System.IO.Path.GetFullPath( folder );
-		}
-
 		// Takes in the sessions whose files came since the last call.
 		void ScanSessions() {
 			if( sessionsFolder == null || !System.IO.Directory.Exists( sessionsFolder ) )
@@ -107,10 +103,7 @@ namespace TFGatewayServer {
 		}
 
 		SessionRecord FindSession( string id ) {
-			var record = sessions.FirstOrDefault( s => s.Session.Id == id );
-			if( record == null )
-				throw NotFound( "session", id );
-			return record;
+			return Find( sessions, s => s.Session.Id, "session", id );
 		}
 	}
 }

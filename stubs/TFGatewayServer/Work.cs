@@ -27,10 +27,6 @@ namespace TFGatewayServer {
 		readonly Dictionary<string, UpdateFormsStatus> imports = new Dictionary<string, UpdateFormsStatus>();
 		readonly Dictionary<string, string> categories = new Dictionary<string, string>();
 
-		bool RouteWork( Call call, out object result ) {
-			return RouteTasksAndForms( call, out result ) || RouteSessions( call, out result ) || RouteConfigurations( call, out result );
-		}
-
 		bool RouteTasksAndForms( Call call, out object result ) {
 			result = null;
 			if( call.Is( "GET", "projects/*/tasks" ) ) {
@@ -170,10 +166,7 @@ namespace TFGatewayServer {
 		}
 
 		TaskRecord FindTask( string id ) {
-			var record = tasks.FirstOrDefault( t => t.Task.Id == id );
-			if( record == null )
-				throw NotFound( "task", id );
-			return record;
+			return Find( tasks, t => t.Task.Id, "task", id );
 		}
 
 		Brimeto.TFGateway.API.Task TaskView( TaskRecord record, bool withForms ) {

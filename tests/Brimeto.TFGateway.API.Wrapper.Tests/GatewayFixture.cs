@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using TFGatewayServer;
+using Xunit;
 
 namespace Brimeto.TFGateway.API.Wrapper.Tests
 {
@@ -45,6 +46,15 @@ namespace Brimeto.TFGateway.API.Wrapper.Tests
         public string SessionsFolder
         {
             get;
+        }
+
+        // The call fails with the status, and the gateway tells why.
+        public static async Task<TFGatewayApiException> Fails(Func<Task> call, HttpStatusCode status)
+        {
+            var e = await Assert.ThrowsAsync<TFGatewayApiException>(call);
+            Assert.Equal(status, e.StatusCode);
+            Assert.NotNull(e.ApiErrorResponse.Description);
+            return e;
         }
 
         public void Dispose()

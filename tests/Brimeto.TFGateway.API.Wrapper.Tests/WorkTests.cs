@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using Xunit;
+using static Brimeto.TFGateway.API.Wrapper.Tests.GatewayFixture;
 
 namespace Brimeto.TFGateway.API.Wrapper.Tests
 {
@@ -24,13 +25,6 @@ namespace Brimeto.TFGateway.API.Wrapper.Tests
         {
             var root = await wrapper.CreatePath((await wrapper.ListLocationPaths())[0].Id, "Root");
             return await wrapper.CreateProject(root.Id, "Project");
-        }
-
-        private static async Task Fails(Func<Task> call, HttpStatusCode status)
-        {
-            var e = await Assert.ThrowsAsync<TFGatewayApiException>(call);
-            Assert.Equal(status, e.StatusCode);
-            Assert.NotNull(e.ApiErrorResponse.Description);
         }
 
         private static Form PointForm(double x, double y, DateTime collected)

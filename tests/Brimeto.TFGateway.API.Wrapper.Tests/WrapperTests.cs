@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Security;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Brimeto.TFGateway.API.Wrapper.Tests.GatewayFixture;
 
 namespace Brimeto.TFGateway.API.Wrapper.Tests
 {
@@ -20,14 +21,6 @@ namespace Brimeto.TFGateway.API.Wrapper.Tests
         public WrapperTests(GatewayFixture gateway)
         {
             this.gateway = gateway;
-        }
-
-        private static async Task<TFGatewayApiException> Fails(Func<Task> call, HttpStatusCode status)
-        {
-            var e = await Assert.ThrowsAsync<TFGatewayApiException>(call);
-            Assert.Equal(status, e.StatusCode);
-            Assert.NotNull(e.ApiErrorResponse.Description);
-            return e;
         }
 
         [Fact]
