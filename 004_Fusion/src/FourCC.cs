@@ -8,7 +8,7 @@ using System;
 namespace Fusion {
 
 [Serializable]
-public struct FourCC : IEquatable<FourCC> {
+public struct FourCC {
     public byte B1;
     public byte B2;
     public byte B3;
@@ -33,9 +33,6 @@ public struct FourCC : IEquatable<FourCC> {
 
     public override bool Equals(object other) {
         return other is FourCC && this == (FourCC)other;
-    }
-    public bool Equals(FourCC other) {
-        return this == other;
     }
     public override int GetHashCode() {
         return B1 << 24 | B2 << 16 | B3 << 8 | B4;

@@ -26,7 +26,6 @@ public abstract class PublishedViewInfo {
         this.factoryMethod = factoryMethod;
         ViewName      = attribute.ViewName;
         ViewType      = attribute.ViewType;
-        Documentation = attribute.Documentation;
         if (metadataAttributes != null) {
             // A key given twice keeps its last value.
             foreach (var metadataAttribute in metadataAttributes) {
@@ -40,8 +39,6 @@ public abstract class PublishedViewInfo {
     public string ViewName { get; private set; }
 
     public Type ViewType { get; private set; }
-
-    public string Documentation { get; private set; }
 
     public bool HasMetadata(string key) {
         return key != null && metadata.ContainsKey(key);

@@ -7,7 +7,7 @@ using System;
 namespace Fusion {
 
 [Serializable]
-public struct RGBA : IEquatable<RGBA> {
+public struct RGBA {
     public static readonly RGBA Aqua       = new RGBA(0, 255, 255, 255);
     public static readonly RGBA WhiteSmoke = new RGBA(245, 245, 245, 255);
 
@@ -38,9 +38,6 @@ public struct RGBA : IEquatable<RGBA> {
 
     public override bool Equals(object other) {
         return other is RGBA && this == (RGBA)other;
-    }
-    public bool Equals(RGBA other) {
-        return this == other;
     }
     public override int GetHashCode() {
         return R << 24 | G << 16 | B << 8 | A;

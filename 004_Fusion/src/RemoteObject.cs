@@ -45,22 +45,16 @@ public abstract class RemoteObject : MarshalByRefObject {
             properties["priority"] = priority;
             channel = new IpcServerChannel(properties, null);
             ChannelServices.RegisterChannel(channel, false);
-            Name = name;
         }
 
-        public string Name { get; private set; }
-
         /// <summary>
-        /// Publishes the object under its type, replacing one published before for that type.
+        /// Publishes the object under its type; a second object of a published type is refused
+        /// with a RemotingException.
         /// </summary>
-        public void Publish(object service) {
-            var remoteObject = service as RemoteObject;
-            if (remoteObject == null) {
-                throw new ArgumentException("A published object must be a RemoteObject.", "service");
-            }
+        public void Publish(RemoteObject service) {
             lock (published) {
-                RemotingServices.Marshal(remoteObject, GetUri(remoteObject.GetType()));
-                published.Add(remoteObject);
+                RemotingServices.Marshal(service, GetUri(service.GetType()));
+                published.Add(service);
             }
         }
 

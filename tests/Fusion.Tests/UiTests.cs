@@ -11,6 +11,9 @@ namespace Fusion.Tests
 		[Fact]
 		public async Task ProgressReportsEachChangeAndItsCancelEndsTheOperationAsCanceled()
 		{
+			// xunit's context would post each change to the pool, to land after the asserts or out
+			// of order; without one, the operation's thread raises them at once, in order.
+			SynchronizationContext.SetSynchronizationContext(null);
 			using (var progress = new Progress())
 			{
 				var updates = new List<ProgressBase.Update>();
