@@ -38,6 +38,8 @@ namespace Connect.Core.API.Converters {
 		/// <param name="serializer">JSON serializer for the reader</param>
 		/// <returns>The deserialized file or folder</returns>
 		public override object ReadJson( JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer ) {
+			if( reader.TokenType == JsonToken.Null )
+				return null;
 			JObject obj = JObject.Load( reader );
 			IConnectStorage resultObj = null;
 			string storageType = obj["type"].Value<string>();

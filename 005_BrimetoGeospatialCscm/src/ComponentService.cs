@@ -538,7 +538,12 @@ namespace Brimeto.Geospatial.Cscm
       {
          var exists = dbContext.DatabaseInfoTable.FirstOrDefault();
          if (null == exists)
+         {
+            versionInfo.ModifiedOn = dateTimeNow.Now;
+            versionInfo.ModifiedBy = modifiedBy;
+            versionInfo.Comment = comment;
             dbContext.DatabaseInfoTable.Add(versionInfo);
+         }
          else
          {
             exists.Version = versionInfo.Version;

@@ -17,7 +17,7 @@ namespace TFGatewayServer {
 		const string Location = "local";
 
 		class PathNode {
-			public string Id, Type, Name, ParentId, Description, TagLabel;
+			public string Id, Type, Name, ParentId;
 		}
 
 		class PathRequest {
@@ -191,7 +191,7 @@ namespace TFGatewayServer {
 
 		PathNode AddPath( PathNode parent, string type, PathRequest request ) {
 			var id = type == "root" ? ConnectCompositeId.ConnectCompositeIdFromProjectId( parent.Id, NewId( "r" ) ) : RootOf( parent.Id ) + "|" + NewId( type == "project" ? "p" : "f" );
-			var node = new PathNode { Id = id, Type = type, Name = request.Name, ParentId = parent.Id, Description = request.Description, TagLabel = request.TagLabel };
+			var node = new PathNode { Id = id, Type = type, Name = request.Name, ParentId = parent.Id };
 			paths.Add( node );
 			return node;
 		}

@@ -1,5 +1,5 @@
-// Stand-in for the gateway service (cannot be had): tasks and forms of a project, and the categories
-// of resources, kept in memory.
+// Stand-in for the gateway service (cannot be had): tasks and forms of a project, kept in memory. A
+// resource's category is taken and not kept.
 // A form is kept with the metadata that ties it to its project (location, root path, project),
 // and to its task when it has one, so its composite ids read back. Updating and importing forms is
 // done at once: the transaction id it answers with tells what was stored and what was refused.
@@ -25,7 +25,6 @@ namespace TFGatewayServer {
 		readonly List<Form> forms = new List<Form>();
 		readonly Dictionary<string, UpdateFormsStatus> updates = new Dictionary<string, UpdateFormsStatus>();
 		readonly Dictionary<string, UpdateFormsStatus> imports = new Dictionary<string, UpdateFormsStatus>();
-		readonly Dictionary<string, string> categories = new Dictionary<string, string>();
 
 		bool RouteTasksAndForms( Call call, out object result ) {
 			result = null;
@@ -143,7 +142,6 @@ namespace TFGatewayServer {
 				var body = call.Read<UpdateResourceCategory>();
 				if( !ResourceExists( body.ResourceId ?? "" ) )
 					throw NotFound( "resource", body.ResourceId );
-				categories[body.ResourceId] = body.Category;
 				return true;
 			}
 			return false;

@@ -132,6 +132,17 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 		}
 
 		[Fact]
+		public void CsdDumpKeepsTheDatumOfAZoneWithNoTransformation() {
+			ImportCsd( service, Csd.Replace( "method=\"SevenParameter\">NZGD1949", "method=\"WGS84Datum\">WGS 1984" ) );
+			using( var other = new SqliteConnection( "Data Source=:memory:" ) ) {
+				other.Open();
+				var copy = NewService( other );
+				ImportCsd( copy, service.DumpToCsdXml().OuterXml );
+				Assert.Equal( "Brimeto:1034", copy.GetComponent<Zone>( "Brimeto:301" ).DefaultDatumID );
+			}
+		}
+
+		[Fact]
 		public void QueriesFindComponentsByIdAliasAndParent() {
 			ImportCsd( service );
 			Assert.True( service.UpdateFromAliasCsv( Text( "ESRI,Datum,Datum\nBrimeto:120,D_New_Zealand_1949,ESRI:106272\n" ), "csv", "tester" ) );
@@ -188,6 +199,13 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 			var version = service.GetVersionInfo();
 			Assert.Equal( new object[] { "3.2", 58, "newer", "admin", new FixedNow().Now },
 				new object[] { version.Version, version.DatabaseVersion, version.Comment, version.ModifiedBy, version.ModifiedOn } );
+		}
+
+		[Fact]
+		public void FirstVersionInfoKeepsCommentUserAndTime() {
+			Assert.True( service.SaveVersionInfo( new VersionInfo { Version = "3.1", DatabaseVersion = 57 }, "first save", "alice" ) );
+			var version = service.GetVersionInfo();
+			Assert.Equal( new object[] { "first save", "alice", new FixedNow().Now }, new object[] { version.Comment, version.ModifiedBy, version.ModifiedOn } );
 		}
 
 		[Fact]

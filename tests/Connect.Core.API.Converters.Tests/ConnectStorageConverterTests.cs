@@ -40,5 +40,10 @@ namespace Connect.Core.API.Converters.Tests {
 			Assert.IsType<Folder>( back.Item );
 			Assert.Equal( "3", back.Item.Id );
 		}
+
+		[Fact]
+		public void NullItemReadsBackAsNull() {
+			Assert.Null( JsonConvert.DeserializeObject<Holder>( JsonConvert.SerializeObject( new Holder() ) ).Item );
+		}
 	}
 }

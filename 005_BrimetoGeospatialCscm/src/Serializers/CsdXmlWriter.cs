@@ -160,6 +160,11 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                             AddAttribute("method", dt.TransformationType.ToString(), v);
                             v.InnerText = dt.Name;
                         }
+                        else if (!string.IsNullOrEmpty(z.DefaultDatumID))
+                        {
+                            AddAttribute("method", "WGS84Datum", v);
+                            v.InnerText = datums[z.DefaultDatumID].Name;
+                        }
                         else
                         {
                             AddAttribute("method", "NoDatum", v);
