@@ -24,7 +24,6 @@ namespace TFGatewayServer {
 			public string ParentPathId { get; set; }
 			public string Name { get; set; }
 			public string Description { get; set; }
-			public string TagLabel { get; set; }
 			public string CoordinateSystemId { get; set; }
 			public string TectonicPlate { get; set; }
 			public ProjectBounds Bounds { get; set; }
