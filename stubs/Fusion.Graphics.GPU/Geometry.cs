@@ -14,11 +14,8 @@ public class Geometry : IDisposable {
     private readonly List<int>   indices  = new List<int>();
 
     public Geometry(params Attrib[] attributes) {
-        Attributes = attributes;
     }
 
-    public Attrib[]  Attributes  { get; private set; }
-    public Construct Construct   { get; private set; }
     public int       VertexCount { get; private set; }
     public int       IndexCount  { get; private set; }
 
@@ -27,11 +24,7 @@ public class Geometry : IDisposable {
     /// </summary>
     public long Size { get { return vertices.Count * 4L + indices.Count * 2L; } }
 
-    public IReadOnlyList<float> Vertices { get { return vertices; } }
-    public IReadOnlyList<int>   Indices  { get { return indices; } }
-
     public void Begin(Construct construct, int vertexCount, int indexCount) {
-        Construct   = construct;
         VertexCount = vertexCount;
         IndexCount  = indexCount;
         vertices.Clear();

@@ -34,20 +34,12 @@ public abstract class View : FrameworkElement {
     public static float FrameWidth  { get; private set; }
     public static float FrameHeight { get; private set; }
 
-    /// <summary>
-    /// The colour the last frame was cleared to, and whether its depth was cleared.
-    /// </summary>
-    public RGBA FillColor { get; private set; }
-    public bool FillDepth { get; private set; }
-
     protected virtual void Initialize() {
     }
 
     protected abstract void Draw();
 
     protected void Fill(RGBA color, bool depth) {
-        FillColor = color;
-        FillDepth = depth;
     }
 
     protected void RequestRedraw() {

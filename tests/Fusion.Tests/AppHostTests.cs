@@ -88,6 +88,17 @@ namespace Fusion.Tests
 		}
 
 		[Fact]
+		public void TestingHostTypedSettingsAreTheValuesOfTheirKeys()
+		{
+			IHost host = new Testing.Host();
+
+			host.Settings["Theme"] = "Cloud";
+			host.Settings.EnableWindowGhosting = true;
+			Assert.Equal("Cloud", host.Settings.Theme);
+			Assert.Equal("True", host.Settings["EnableWindowGhosting"]);
+		}
+
+		[Fact]
 		public void RemoteClientCallsTheObjectItsServerPublishes()
 		{
 			var name = "FusionTests" + Guid.NewGuid().ToString("N");

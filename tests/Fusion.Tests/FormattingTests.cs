@@ -52,6 +52,10 @@ namespace Fusion.Tests
 			Assert.Equal(2000, mass.Kilograms);
 			Assert.True(new RatioFormatter(RatioUnit.Percent).TryParse("12", out double ratio));
 			Assert.Equal(0.12, ratio, 12);
+			Assert.True(new Length4Formatter(Length4Units.Inch).TryParse("5", out double length4));
+			Assert.Equal(5 * Math.Pow(25.4, 4), length4, 6);
+			Assert.True(new WarpingFormatter(WarpingUnit.Centimeter).TryParse("2", out double warping));
+			Assert.Equal(2000000, warping, 6);
 		}
 
 		[Fact]

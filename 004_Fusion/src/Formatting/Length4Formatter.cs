@@ -42,6 +42,8 @@ namespace Fusion.Formatting {
                     value = ConvertValue(value, Length4Units.Centimeter);
                 } else if (unitText == symbols.Length4Inch) {
                     value = ConvertValue(value, Length4Units.Inch);
+                } else if (unitText != symbols.Length4Millimeter) {
+                    value = ConvertValue(value, Unit);
                 }
             }
 

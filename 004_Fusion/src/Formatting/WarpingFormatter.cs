@@ -44,6 +44,8 @@ namespace Fusion.Formatting {
                     value = ConvertValue(value, WarpingUnit.Centimeter);
                 } else if (unitText == symbols.WarpingInch) {
                     value = ConvertValue(value, WarpingUnit.Inch);
+                } else if (unitText != symbols.WarpingMillimeter) {
+                    value = ConvertValue(value, Unit);
                 }
             }
 

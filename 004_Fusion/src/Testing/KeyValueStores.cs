@@ -35,25 +35,64 @@ namespace Fusion.Testing
    }
 
    /// <summary>
-   /// Settings of the testing host; the typed settings are plain properties.
+   /// Settings of the testing host; each typed setting is the value stored under its name, parsed
+   /// as the App's settings store does, with the testing host's default when the key is missing.
    /// </summary>
    public class Settings : KeyValueStore, ISettings
    {
-      public Settings()
+      public bool EnableExceptionHandling
       {
-         Culture = "en-US";
-         Theme = "Generic";
+         get { return Extensions.ParseAsBoolean(this["EnableExceptionHandling"], false); }
+         set { this["EnableExceptionHandling"] = value.ToString(); }
       }
 
-      public bool EnableExceptionHandling { get; set; }
-      public LocalizationMode LocalizationMode { get; set; }
-      public string Culture { get; set; }
-      public string Theme { get; set; }
-      public bool EnableMessageLogging { get; set; }
-      public bool EnableRecoveryAndRestart { get; set; }
-      public bool EnableSingleInstanceMode { get; set; }
-      public bool EnableWindowGhosting { get; set; }
-      public string FeatureFolder { get; set; }
+      public LocalizationMode LocalizationMode
+      {
+         get { return Extensions.ParseAsEnum(this["LocalizationMode"], LocalizationMode.Normal); }
+         set { this["LocalizationMode"] = value.ToString(); }
+      }
+
+      public string Culture
+      {
+         get { return this["Culture"] ?? "en-US"; }
+         set { this["Culture"] = value; }
+      }
+
+      public string Theme
+      {
+         get { return this["Theme"] ?? "Generic"; }
+         set { this["Theme"] = value; }
+      }
+
+      public bool EnableMessageLogging
+      {
+         get { return Extensions.ParseAsBoolean(this["EnableMessageLogging"], false); }
+         set { this["EnableMessageLogging"] = value.ToString(); }
+      }
+
+      public bool EnableRecoveryAndRestart
+      {
+         get { return Extensions.ParseAsBoolean(this["EnableRecoveryAndRestart"], false); }
+         set { this["EnableRecoveryAndRestart"] = value.ToString(); }
+      }
+
+      public bool EnableSingleInstanceMode
+      {
+         get { return Extensions.ParseAsBoolean(this["EnableSingleInstanceMode"], false); }
+         set { this["EnableSingleInstanceMode"] = value.ToString(); }
+      }
+
+      public bool EnableWindowGhosting
+      {
+         get { return Extensions.ParseAsBoolean(this["EnableWindowGhosting"], false); }
+         set { this["EnableWindowGhosting"] = value.ToString(); }
+      }
+
+      public string FeatureFolder
+      {
+         get { return this["FeatureFolder"]; }
+         set { this["FeatureFolder"] = value; }
+      }
    }
 
    /// <summary>

@@ -1,8 +1,8 @@
 /*
- * Built-in feature, always loaded by App, that publishes what the App keeps for diagnostics and
- * nothing else reads: performance metrics, the published methods, the published-method log and
- * the buffered trace. A test or the diagnostic view reaches them through Host.Invoke with the
- * delegate types below.
+ * Built-in feature, always loaded by App, that publishes what the App keeps for diagnostics:
+ * performance metrics, the published methods, the published-method log and the buffered trace. A
+ * test or another feature reaches them through Host.Invoke with the delegate types below; the
+ * diagnostic view (UI/DiagnosticView.cs) does not, it reads App and the trace listener directly.
  */
 using System;
 using System.Collections.Generic;
