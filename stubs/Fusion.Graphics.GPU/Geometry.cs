@@ -1,17 +1,13 @@
 /*
  * Stand-in for the GPU layer's vertex and index buffer, which cannot be had: the renderer is not
- * rebuilt here. Between Begin and End it keeps the vertex components and the indices it is given
- * (an index is offset by the index of the part's first vertex), with the counts that Begin
- * announced; Draw draws nothing and Dispose drops what was kept.
+ * rebuilt here. It keeps the counts that Begin announced and the bytes that the vertex components
+ * and indices it is given would take; Draw draws nothing and Dispose drops what was kept.
  */
 using System;
-using System.Collections.Generic;
 
 namespace Fusion.Graphics.GPU {
 
 public class Geometry : IDisposable {
-    private readonly List<float> vertices = new List<float>();
-    private readonly List<int>   indices  = new List<int>();
 
     public Geometry(params Attrib[] attributes) {
     }
@@ -20,26 +16,22 @@ public class Geometry : IDisposable {
     public int       IndexCount  { get; private set; }
 
     /// <summary>
-    /// The bytes kept: four a vertex component and two an index.
+    /// The bytes the buffer would take: four a vertex component and two an index.
     /// </summary>
-    public long Size { get { return vertices.Count * 4L + indices.Count * 2L; } }
+    public long Size { get; private set; }
 
     public void Begin(Construct construct, int vertexCount, int indexCount) {
         VertexCount = vertexCount;
         IndexCount  = indexCount;
-        vertices.Clear();
-        indices.Clear();
+        Size        = 0;
     }
 
     public void Float2(float x, float y) {
-        vertices.Add(x);
-        vertices.Add(y);
+        Size += 2 * 4;
     }
 
     public void Float3(float x, float y, float z) {
-        vertices.Add(x);
-        vertices.Add(y);
-        vertices.Add(z);
+        Size += 3 * 4;
     }
 
     public void Float3(Float3 value) {
@@ -47,9 +39,7 @@ public class Geometry : IDisposable {
     }
 
     public void Index3(int a, int b, int c, int offset) {
-        indices.Add(a + offset);
-        indices.Add(b + offset);
-        indices.Add(c + offset);
+        Size += 3 * 2;
     }
 
     public void Index3(UShort3 face, int offset) {
@@ -63,8 +53,7 @@ public class Geometry : IDisposable {
     }
 
     public void Dispose() {
-        vertices.Clear();
-        indices.Clear();
+        Size        = 0;
         VertexCount = 0;
         IndexCount  = 0;
     }
