@@ -13,8 +13,7 @@ namespace Example {
 				Console.Error.WriteLine( "usage: example cscm FILE.xml DB.sqlite" );
 				return 2;
 			}
-			var options = new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( "Data Source=" + args[2] ).Options;
-			using( var db = new CscmDbContext( options ) ) {
+			using( var db = Open( args[2] ) ) {
 				db.EnsureCreated();
 				var service = new ComponentService( db );
 				using( var xml = File.OpenRead( args[1] ) )
@@ -30,6 +29,11 @@ namespace Example {
 				Print( "Zones", service.ListComponents<Zone>(), service );
 			}
 			return 0;
+		}
+
+		// The SQLite database in FILE, through part 005's context.
+		public static CscmDbContext Open( string file ) {
+			return new CscmDbContext( new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( "Data Source=" + file ).Options );
 		}
 
 		static void Print<T>( string title, System.Collections.Generic.IEnumerable<T> components, ComponentService service ) where T : ComponentBase {

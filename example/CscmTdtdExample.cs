@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Brimeto.Geospatial.Cscm;
 using Brimeto.Geospatial.Cscm.ObjectModel;
-using Microsoft.EntityFrameworkCore;
 
 namespace Example {
 	static class CscmTdtdExample {
@@ -14,8 +13,7 @@ namespace Example {
 				Console.Error.WriteLine( "usage: example cscm-tdtd CSD.xml TDTD.xml DB.sqlite" );
 				return 2;
 			}
-			var options = new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( "Data Source=" + args[3] ).Options;
-			using( var db = new CscmDbContext( options ) ) {
+			using( var db = CscmExample.Open( args[3] ) ) {
 				db.EnsureCreated();
 				var service = new ComponentService( db );
 				using( var xml = File.OpenRead( args[1] ) )

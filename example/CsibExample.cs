@@ -3,7 +3,6 @@
 using System;
 using System.Diagnostics;
 using Brimeto.Geospatial.Cscm;
-using Microsoft.EntityFrameworkCore;
 
 namespace Example {
 	static class CsibExample {
@@ -12,8 +11,7 @@ namespace Example {
 				Console.Error.WriteLine( "usage: example csib DB.sqlite ZONE DATUM [GEOID]   (ZONE may be \"\" for none)" );
 				return 2;
 			}
-			var options = new DbContextOptionsBuilder<CscmDbContext>().UseSqlite( "Data Source=" + args[1] ).Options;
-			using( var db = new CscmDbContext( options ) ) {
+			using( var db = CscmExample.Open( args[1] ) ) {
 				var service = new ComponentService( db );
 				var csib = service.GetCSIB( args[2], args[3], args.Length > 4 ? args[4] : null, null, null );
 				Console.WriteLine( "CSIB: {0} bytes", csib.Length );
