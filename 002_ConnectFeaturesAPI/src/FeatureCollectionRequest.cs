@@ -18,11 +18,11 @@ namespace Connect.Features.API
         public FeatureCollectionRequestValidator()
         {
             RuleFor(p => p.Features).Must(
-                p => p.All(f => f.Tags == null || f.Tags.All(t => t.All(c => !";/?:@=&,{}|\\^~[]`".Contains(c.ToString())) && t.Length < 40)))
+                p => p == null || p.All(f => f.Tags == null || f.Tags.All(t => t.All(c => !";/?:@=&,{}|\\^~[]`".Contains(c.ToString())) && t.Length < 40)))
                 .WithMessage("Tags should not have special characters and length should not exceeds 40");
 
             RuleFor(p => p.Features).Must(
-                          p => p.All(f => f.Metadata == null || f.Metadata.Keys.All(c => c != "common_extras")))
+                          p => p == null || p.All(f => f.Metadata == null || f.Metadata.Keys.All(c => c != "common_extras")))
                           .WithMessage("common_extras is reserved field");
 
         }

@@ -585,7 +585,7 @@ namespace Brimeto.TFGateway.API
         {
             var val = GetMetdata<string>(Common_ProjectId);
             if (string.IsNullOrEmpty(val)) val = GetMetdata<string>(Collection_ProjectId);
-            if (string.IsNullOrEmpty(val)) val = GetMetdata<string>(Common_ProjectId.ToLower());
+            if (string.IsNullOrEmpty(val)) val = GetMetdata<string>(Common_ProjectId.ToLowerInvariant());
             return val;
         }
 

@@ -1,5 +1,5 @@
 /*
- * Json.NET resolver that lowercases property names with the current culture but keeps dictionary
+ * Json.NET resolver that lowercases property names with the invariant culture but keeps dictionary
  * keys as given, so Form metadata keys keep their mixed case.
  */
 using Newtonsoft.Json.Serialization;
@@ -15,7 +15,7 @@ namespace Brimeto.TFGateway.API
 
         protected override string ResolvePropertyName(string propertyName)
         {
-            return propertyName.ToLower();
+            return propertyName.ToLowerInvariant();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Brimeto.Connect.Tests
 
             var start = await StartUrl(async () => user = await client.LoginAsync("id", new LoginOptions()));
 
-            Assert.Equal("https://portal.test/complete?redirectUri=tcps://callback", start);
+            Assert.Equal("https://portal.test/complete?redirectUri=tcps%3A%2F%2Fcallback", start);
             Assert.Equal("id", user.Id);
             Assert.Equal(2, client.Calls);
         }
@@ -86,7 +86,7 @@ namespace Brimeto.Connect.Tests
 
             var start = await StartUrl(async () => user = await client.InitializeBrimetoConnectUserAsync("id", "access", new LoginOptions()));
 
-            Assert.Equal("https://connect.test/tc/app/?redirectUri=https://connect.test/", start);
+            Assert.Equal("https://connect.test/tc/app/?redirectUri=https%3A%2F%2Fconnect.test%2F", start);
             Assert.Equal("id/access", user.Id);
             Assert.Equal(2, client.Calls);
         }
@@ -117,13 +117,13 @@ namespace Brimeto.Connect.Tests
             var start = await StartUrl(() => Unauthorized("profile/complete").LoginAsync("id", options));
 
             Assert.Equal(new Uri("https://connect.test/api/v1/profile/complete"), options.ProfileCompletionUri);
-            Assert.Equal("https://connect.test/api/v1/profile/complete?redirectUri=tcps://callback", start);
+            Assert.Equal("https://connect.test/api/v1/profile/complete?redirectUri=tcps%3A%2F%2Fcallback", start);
         }
 
         [Theory]
-        [InlineData("https://portal.test/app#/complete", null, "https://portal.test/app#/complete?redirectUri=https://end.test/")]
-        [InlineData("https://portal.test/app#/complete?step=2", "de", "https://portal.test/app#/complete?step=2&lang=de&redirectUri=https://end.test/")]
-        [InlineData("https://portal.test/app?tenant=7", "de", "https://portal.test/app?tenant=7&lang=de&redirectUri=https://end.test/")]
+        [InlineData("https://portal.test/app#/complete", null, "https://portal.test/app#/complete?redirectUri=https%3A%2F%2Fend.test%2F")]
+        [InlineData("https://portal.test/app#/complete?step=2", "de", "https://portal.test/app#/complete?step=2&lang=de&redirectUri=https%3A%2F%2Fend.test%2F")]
+        [InlineData("https://portal.test/app?tenant=7", "de", "https://portal.test/app?tenant=7&lang=de&redirectUri=https%3A%2F%2Fend.test%2F")]
         public async Task StartUrlCarriesTheRedirectInTheFragmentElseInTheQuery(string baseUrl, string lang, string expected)
         {
             var options = new LoginOptions(new Uri(baseUrl), new Uri("https://end.test/")) { Language = lang };

@@ -141,6 +141,23 @@ namespace Brimeto.TFGateway.API.Tests
         }
 
         [Fact]
+        public void Names_LowercaseTheSameInATurkishCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+            try
+            {
+                // A resolver of its own, since one that already named Path keeps those names.
+                var json = JObject.Parse(JsonConvert.SerializeObject(new Path { Id = "f1" }, new JsonSerializerSettings { ContractResolver = new LowercaseContractResolver() }));
+                Assert.Equal("f1", (string)json["id"]);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void FormMetadata_ReadsTypedAfterRoundTrip()
         {
             var form = new Form { LayerId = "eu|p1|L7", DigitizedCount = 3, WorstHDOP = 1.5, IntegrationArcGisObjectId = 42, LastChangeUtc = new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc) };

@@ -21,6 +21,7 @@ namespace Connect.Features.API.Tests
                 new Feature { Tags = new[] { "road", new string('a', 39) }, Metadata = new Dictionary<string, object> { { "extras", 1 } } },
                 new Feature());
             Assert.True(result.IsValid);
+            Assert.True(Validate(null).IsValid);
         }
 
         [Theory]

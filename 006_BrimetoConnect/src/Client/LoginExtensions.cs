@@ -96,11 +96,11 @@ namespace Brimeto.Connect.Client
             if (endUri == null)
                 throw new ArgumentNullException(nameof(endUri));
 
-            var str = $"redirectUri={endUri.OriginalString}";
+            var str = $"redirectUri={Uri.EscapeDataString(endUri.OriginalString)}";
 
             if (lang != null)
             {
-                str = $"lang={lang}&{str}";
+                str = $"lang={Uri.EscapeDataString(lang)}&{str}";
             }
 
             var fragment = baseUri.Fragment;
