@@ -1566,10 +1566,10 @@ namespace Fusion {
           Trace.TraceError("AssemblyCompanyAttribute not set on the entry assembly. App.Company set to '{0}'.", Company);
         }
 
-        // The file version takes precedence over the assembly version attribute; "Unknown" is used
+        // The file version takes precedence over the assembly version; "Unknown" is used
         // when neither yields a value.
         Version = assembly.GetCustomAttributes<AssemblyFileVersionAttribute>().Select(i => i.Version).FirstOrDefault() ??
-          assembly.GetCustomAttributes<AssemblyVersionAttribute>().Select(i => i.Version).FirstOrDefault();
+          assembly.GetName().Version?.ToString();
         if (String.IsNullOrWhiteSpace(Version)) {
           Version = "Unknown";
           Trace.TraceError("AssemblyVersionAttribute not set on the entry assembly. App.Version set to '{0}'.", Version);

@@ -92,8 +92,8 @@ namespace Fusion
 		#endregion
 
 		#region - Type Signatures -
-		private static readonly ConcurrentDictionary<MethodInfo, string> MethodSignatures = new ConcurrentDictionary<MethodInfo, string>();
-		private static readonly ConcurrentDictionary<Type, string> DelegateSignatures = new ConcurrentDictionary<Type, string>();
+		private static readonly ConcurrentDictionary<Tuple<MethodInfo, bool, bool>, string> MethodSignatures = new ConcurrentDictionary<Tuple<MethodInfo, bool, bool>, string>();
+		private static readonly ConcurrentDictionary<Tuple<Type, bool, bool>, string> DelegateSignatures = new ConcurrentDictionary<Tuple<Type, bool, bool>, string>();
 
 		/// <summary>
 		///   Gets a lowercase literal description of the method signature.
@@ -104,7 +104,7 @@ namespace Fusion
 		/// </example>
 		public static string GetSignature(this MethodInfo method, bool ignoreAccessModifier = false, bool ignoreStaticModifier = false)
 		{
-			return MethodSignatures.GetOrAdd(method, m => GetSignatureForMethod(m, m.Name, ignoreAccessModifier, ignoreStaticModifier));
+			return MethodSignatures.GetOrAdd(Tuple.Create(method, ignoreAccessModifier, ignoreStaticModifier), key => GetSignatureForMethod(key.Item1, key.Item1.Name, key.Item2, key.Item3));
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace Fusion
 		/// </example>
 		public static string GetSignature(this Type delegateType, bool ignoreAccessModifier = false, bool ignoreStaticModifier = false)
 		{
-			return DelegateSignatures.GetOrAdd(delegateType, type => GetSignatureForMethod(type.GetMethod("Invoke"), type.Name, ignoreAccessModifier, ignoreStaticModifier));
+			return DelegateSignatures.GetOrAdd(Tuple.Create(delegateType, ignoreAccessModifier, ignoreStaticModifier), key => GetSignatureForMethod(key.Item1.GetMethod("Invoke"), key.Item1.Name, key.Item2, key.Item3));
 		}
 
 		private static string GetSignatureForMethod(MethodInfo method, string name, bool ignoreAccessModifier, bool ignoreStaticModifier)
@@ -662,7 +662,8 @@ namespace Fusion
 
 			var source = PresentationSource.FromVisual(visual);
 			var scaleX = DefaultDpi * source.CompositionTarget.TransformToDevice.M11;
-			return new WPF.Point((point.X * DefaultDpi) / scaleX, (point.Y * DefaultDpi) / scaleX);
+			var scaleY = DefaultDpi * source.CompositionTarget.TransformToDevice.M22;
+			return new WPF.Point((point.X * DefaultDpi) / scaleX, (point.Y * DefaultDpi) / scaleY);
 		}
 
 		/// <summary>

@@ -37,6 +37,15 @@ namespace Fusion.Tests
 			Assert.Equal(InvokeIn.Background, typeof(SampleFeature).GetMethod("Sample_Describe").GetCustomAttribute<PublishedMethodAttribute>().InvokeIn);
 		}
 
+		[Fact]
+		public void SignatureFollowsTheFlagsOfEachCall()
+		{
+			Assert.Equal("string Sample_Describe(int count, string name)", Signature("Sample_Describe"));
+			Assert.Equal("public string Sample_Describe(int count, string name)", typeof(SampleFeature).GetMethod("Sample_Describe").GetSignature());
+			Assert.Equal("string Sample_Describe(int count, string name)", typeof(Sample_Describe).GetSignature(true, true));
+			Assert.Equal("public string Sample_Describe(int count, string name)", typeof(Sample_Describe).GetSignature());
+		}
+
 		[Theory]
 		[InlineData(typeof(Sample_DescribeOtherName))]
 		[InlineData(typeof(Func<int, string, string>))]

@@ -69,6 +69,17 @@ namespace Fusion.Tests
 			Assert.Equal(2 * 9806.65, force.Newtons, 6);
 			Assert.True(new DensityFormatter().TryParse("1 T/m3", out double density));
 			Assert.Equal(1000, density, 9);
+			Assert.True(new DensityFormatter(DensityUnit.TonsPerCubicMeter).TryParse("500 kg/m3", out density));
+			Assert.Equal(500, density, 9);
+		}
+
+		[Fact]
+		public void FormatUnitNamesTheUnitWritten()
+		{
+			Assert.Equal("2.5 T/m3", new DensityFormatter(DensityUnit.KilogramsPerCubicMeter, DensityUnit.TonsPerCubicMeter, "0.##", Inv).ToString(2500.0));
+			Assert.Equal("12.5 %", new RatioFormatter(RatioUnit.None, RatioUnit.Percent, "0.#", Inv).ToString(0.125));
+			Assert.Equal("2.5 cm4", new Length4Formatter(Length4Units.Millimeter, Length4Units.Centimeter, "0.##", Inv).ToString(25000.0));
+			Assert.Equal("2.5 cm6", new WarpingFormatter(WarpingUnit.Millimeter, WarpingUnit.Centimeter, "0.##", Inv).ToString(2500000.0));
 		}
 
 		[Fact]
@@ -128,7 +139,10 @@ namespace Fusion.Tests
 			Assert.False(new AreaFormatter().TryParse("", out Area _));
 			Assert.False(new WarpingFormatter().TryParse("", out double _));
 			Assert.False(new LengthFormatter().TryParse("ten", out Length _));
-			Assert.Throws<ArgumentNullException>(() => new DensityFormatter().TryParse("", out double _));
+			Assert.False(new DensityFormatter().TryParse("", out double _));
+			Assert.False(new RatioFormatter().TryParse(" ", out double _));
+			Assert.False(new Length4Formatter().TryParse("", out double _));
+			Assert.Throws<ArgumentNullException>(() => new DensityFormatter().TryParse(null, out double _));
 			Assert.Throws<ArgumentNullException>(() => new LengthFormatter().TryParse(null, out Length _));
 		}
 

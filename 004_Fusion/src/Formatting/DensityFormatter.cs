@@ -17,7 +17,7 @@ namespace Fusion.Formatting {
 
         public override string ToString(double value, UnitSymbols symbols) {
 
-            switch (Unit) {
+            switch (FormatUnit) {
                 case DensityUnit.KilogramsPerCubicMeter:
                     return value.ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.KilogramsPerCubicMeter;
                 case DensityUnit.TonsPerCubicMeter:
@@ -35,7 +35,7 @@ namespace Fusion.Formatting {
 
         public override bool TryParse(string text, UnitSymbols symbols, out double value) {
 
-            if (String.IsNullOrWhiteSpace(text)) throw new ArgumentNullException("text");
+            if (text == null) throw new ArgumentNullException("text");
 
             value = double.NaN;
 
@@ -51,7 +51,7 @@ namespace Fusion.Formatting {
                     value = ConvertValue(value, DensityUnit.KilonewtonsPerCubicMeter);
                 } else if(unitText == symbols.PoundForcePerCubicFoot) {
                     value = ConvertValue(value, DensityUnit.PoundForcePerCubicFoot);
-                } else {
+                } else if(unitText != symbols.KilogramsPerCubicMeter) {
                     value = ConvertValue(value, Unit);
                 }
 

@@ -15,7 +15,7 @@ namespace Fusion.Formatting {
         public Length4Formatter(Length4Units unit, Length4Units formatUnit, string formatString, IFormatProvider formatProvider) : base(unit, formatUnit, formatString, formatProvider) { }
 
         public override string ToString(double value, UnitSymbols symbols) {
-            switch (Unit) {
+            switch (FormatUnit) {
                 case Length4Units.Millimeter:
                     return value.ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.Length4Millimeter;
                 case Length4Units.Centimeter:
@@ -29,7 +29,7 @@ namespace Fusion.Formatting {
 
         public override bool TryParse(string text, UnitSymbols symbols, out double value) {
 
-            if (String.IsNullOrWhiteSpace(text)) throw new ArgumentNullException("text");
+            if (text == null) throw new ArgumentNullException("text");
             if (symbols == null) throw new ArgumentNullException("symbols");
 
             value = double.NaN;

@@ -13,7 +13,7 @@ namespace Fusion.Formatting {
 
         public override string ToString(double value, UnitSymbols symbols) {
 
-            switch (Unit) {
+            switch (FormatUnit) {
                 case RatioUnit.None:
                     return value.ToString(FormatString, FormatProvider);
                 case RatioUnit.Percent:
@@ -28,7 +28,7 @@ namespace Fusion.Formatting {
 
         public override bool TryParse(string text, UnitSymbols symbols, out double value) {
 
-            if (String.IsNullOrWhiteSpace(text)) throw new ArgumentNullException("text");
+            if (text == null) throw new ArgumentNullException("text");
 
             value = double.NaN;
 

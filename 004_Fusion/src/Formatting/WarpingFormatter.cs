@@ -16,7 +16,7 @@ namespace Fusion.Formatting {
         public WarpingFormatter(WarpingUnit unit, WarpingUnit formatUnit, string formatString, IFormatProvider formatProvider) : base(unit, formatUnit, formatString, formatProvider) { }
 
         public override string ToString(double value, UnitSymbols symbols) {
-            switch (Unit) {
+            switch (FormatUnit) {
                 case WarpingUnit.Millimeter:
                     return value.ToString(FormatString, FormatProvider) + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.WarpingMillimeter;
                 case WarpingUnit.Centimeter:
