@@ -75,6 +75,8 @@ namespace Fusion.UI
 
         private bool alphaMouseCaptured;
 
+        private bool selecting;
+
         /// <summary>
         /// Initializes the <see cref="ColorPicker"/> class.
         /// </summary>
@@ -126,7 +128,7 @@ namespace Fusion.UI
 
                 rectangle.TouchUp += (s, e) =>
                 {
-                    rectangle.ReleaseMouseCapture();
+                    rectangle.ReleaseTouchCapture(e.TouchDevice);
                     hueMouseCaptured = false;
                 };
             });
@@ -159,7 +161,7 @@ namespace Fusion.UI
 
                 saturationSlider.TouchUp += (s, e) =>
                 {
-                    saturationSlider.ReleaseMouseCapture();
+                    saturationSlider.ReleaseTouchCapture(e.TouchDevice);
                     saturationMouseCaptured = false;
                 };
             });
@@ -192,7 +194,7 @@ namespace Fusion.UI
 
                 rectangle.TouchUp += (s, e) =>
                 {
-                    rectangle.ReleaseMouseCapture();
+                    rectangle.ReleaseTouchCapture(e.TouchDevice);
                     alphaMouseCaptured = false;
                 };
             });
@@ -224,7 +226,12 @@ namespace Fusion.UI
         /// <param name="e">The <see cref="DependencyPropertyChangedEventArgs" /> instance containing the event data.</param>
         private static void OnColorPropertyChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
-            (element as ColorPicker).CheckAllSliders();
+            var picker = element as ColorPicker;
+
+            if (!picker.selecting)
+            {
+                picker.CheckAllSliders();
+            }
         }
 
         /// <summary>
@@ -322,13 +329,15 @@ namespace Fusion.UI
             var hue = this.hue / hueSlider.ActualHeight * 360;
             var saturation = this.saturation.X / saturationSlider.ActualWidth;
             var value = 1.0 - this.saturation.Y / saturationSlider.ActualHeight;
-            var alpha = (byte)((this.alpha / alphaSlider.ActualWidth) * 255);
+            var alpha = (byte)Math.Round((this.alpha / alphaSlider.ActualWidth) * 255);
 
             var rgb = Hsv.ConvertHsvToRgb(hue, saturation, value);
 
             var color = Color.FromArgb(alpha, rgb.R, rgb.G, rgb.B);
 
+            selecting = true;
             Color = color;
+            selecting = false;
             alphaSlider.Fill = new SolidColorBrush(rgb);
             selectedColorView.Fill = new SolidColorBrush(color);
         }
@@ -457,7 +466,7 @@ namespace Fusion.UI
                     }
                 }
 
-                var g = (byte)(v * 255);
+                var g = (byte)Math.Round(v * 255);
 
                 return Color.FromArgb(255, g, g, g);
             }

@@ -132,7 +132,10 @@ namespace Fusion.UI
         /// </summary>
         private void ToggleSilentJsErrors()
         {
-            webBrowser.SuppressScriptErrors(SuppressErrors);
+            if (webBrowser != null)
+            {
+                webBrowser.SuppressScriptErrors(SuppressErrors);
+            }
         }
 
         /// <summary>

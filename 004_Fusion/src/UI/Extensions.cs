@@ -390,7 +390,7 @@ namespace Fusion.UI
 
 		private static void OnVisualModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			if ((VisualModes)e.NewValue == VisualModes.Default)
+			if ((VisualModes?)e.NewValue == VisualModes.Default)
 			{
 				var cellstyle = (Style)Application.Current.Resources["Theme.DataGrid.Column.EditingElement.Style"];
 				foreach (var dataGridBoundColumn in ((DataGrid)d).Columns.OfType<DataGridBoundColumn>()
@@ -1079,7 +1079,7 @@ namespace Fusion.UI
 				return;
 
 			var command = combobox.GetValue(ComboBoxClosedProperty) as ICommand;
-			if (command != null && command.CanExecute(combobox))
+			if (command != null && command.CanExecute(combobox.SelectedItem))
 				command.Execute(combobox.SelectedItem);
 		}
 
@@ -1119,7 +1119,7 @@ namespace Fusion.UI
 				return;
 
 			var command = combobox.GetValue(ComboBoxOpenedProperty) as ICommand;
-			if (command != null && command.CanExecute(combobox))
+			if (command != null && command.CanExecute(combobox.SelectedItem))
 				command.Execute(combobox.SelectedItem);
 		}
 
@@ -1233,15 +1233,15 @@ namespace Fusion.UI
 
 		static void SetToolTip(FrameworkElement element, object toolTip)
 		{
-			object originalValue = element.GetValue(OriginalToolTipProperty);
+			object originalValue = element.ReadLocalValue(OriginalToolTipProperty);
 			if (toolTip != null)
 			{
-				if (originalValue == null)
+				if (originalValue == DependencyProperty.UnsetValue)
 					element.SetValue(OriginalToolTipProperty, element.ToolTip);
 
 				element.SetCurrentValue(FrameworkElement.ToolTipProperty, toolTip);
 			}
-			else if (originalValue != null)
+			else if (originalValue != DependencyProperty.UnsetValue)
 			{
 				element.ClearValue(OriginalToolTipProperty);
 				element.SetCurrentValue(FrameworkElement.ToolTipProperty, originalValue);

@@ -14,7 +14,6 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace Fusion.UI
@@ -123,7 +122,7 @@ namespace Fusion.UI
 			// back button is hooked to NavigateBack and the home view is loaded.
 			if ( !DesignerProperties.GetIsInDesignMode( this ) )
 			{
-				this.TemplatedPart<ToggleButton>( PartButton, button =>
+				this.TemplatedPart<Button>( PartButton, button =>
 				{
 					button.Click += ( s, e ) => NavigateBack();
 				} );
@@ -146,9 +145,12 @@ namespace Fusion.UI
 					model.Navigation = this;
 					model.NavigatingHere();
 				}
-				// The page being left goes onto the history before the switch. CurrentPage stays
-				// the old page while the animation runs.
-				pages.Push( CurrentPage );
+				// The page being left, if any, goes onto the history before the switch. CurrentPage
+				// stays the old page while the animation runs.
+				if ( CurrentPage != null )
+				{
+					pages.Push( CurrentPage );
+				}
 				if ( page.Animate )
 				{
 					NextPage = page;

@@ -367,11 +367,14 @@ namespace Fusion.Features.Panels {
 
         // save window size and location
         if (window.Owner != null) {
-          window.Owner.Closing += (a, b) => {
+          Window owner = window.Owner;
+          System.ComponentModel.CancelEventHandler saveOnOwnerClosing = (a, b) => {
             if (window.Content != null) {
               window.SaveSizeAndLocation(settings, ViewName);
             }
           };
+          owner.Closing += saveOnOwnerClosing;
+          window.Closed += (a, b) => owner.Closing -= saveOnOwnerClosing;
         }
         window.Closing += (a, b) => {
           if (window.Content != null) {
@@ -432,11 +435,14 @@ namespace Fusion.Features.Panels {
 
         // save window size and location
         if (window.Owner != null) {
-          window.Owner.Closing += (a, b) => {
+          Window owner = window.Owner;
+          System.ComponentModel.CancelEventHandler saveOnOwnerClosing = (a, b) => {
             if (window.Content != null) {
               window.SaveSizeAndLocation(settings, ViewName);
             }
           };
+          owner.Closing += saveOnOwnerClosing;
+          window.Closed += (a, b) => owner.Closing -= saveOnOwnerClosing;
         }
         window.Closing += (a, b) => {
           if (window.Content != null) {

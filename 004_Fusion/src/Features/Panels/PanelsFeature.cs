@@ -492,7 +492,7 @@ namespace Fusion.Features.Panels
 
         private bool IsViewDocked(IEnumerable<Tuple<string,string>> layout, string name)
         {
-            return layout.Any(tuple => tuple.Item2.Contains(name));
+            return layout.Any(tuple => tuple.Item2.Split(';').Contains(name));
         }
 
         private void SavePanelLayout()
