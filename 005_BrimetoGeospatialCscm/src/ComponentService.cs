@@ -896,7 +896,9 @@ namespace Brimeto.Geospatial.Cscm
                }
             }
 
-            updated.Add(z);
+            // A group none of whose zones has extents keeps none.
+            if (z.Extents.MinLat <= z.Extents.MaxLat)
+               updated.Add(z);
          }
 
          if (updated.Any())

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -140,6 +142,38 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 				ImportCsd( copy, service.DumpToCsdXml().OuterXml );
 				Assert.Equal( "Brimeto:1034", copy.GetComponent<Zone>( "Brimeto:301" ).DefaultDatumID );
 			}
+		}
+
+		[Fact]
+		public void CsdDumpNamesTheTimeDependentTransformationOfAZone() {
+			ImportCsd( service, Csd.Replace( "<Type>SevenParameter</Type>", "<Type>TimeDependent</Type>" ).Replace( "method=\"SevenParameter\"", "method=\"TimeDependent\"" ) );
+			Assert.Equal( "Brimeto:120", service.GetComponent<Zone>( "Brimeto:301" ).DefaultDatumTransformationID );
+			var datumRef = (System.Xml.XmlElement)service.DumpToCsdXml().SelectSingleNode( "//Zone/DatumRef" );
+			Assert.Equal( new[] { "TimeDependent", "NZGD1949" }, new[] { datumRef.GetAttribute( "method" ), datumRef.InnerText } );
+		}
+
+		[Fact]
+		public void CsdDumpWritesNumbersTheSameInAnyCulture() {
+			ImportCsd( service, Csd.Replace( "-48 00 00", "-48 00 30.5" ) );
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo( "de-DE" );
+			string xml;
+			try {
+				xml = service.DumpToCsdXml().OuterXml;
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Contains( "<SemiMinorAxis>6356752.314245179</SemiMinorAxis>", xml );
+			Assert.Contains( "<MinimumLatitude>-48 00 30.5</MinimumLatitude>", xml );
+		}
+
+		[Fact]
+		public void DatumsEqualByIdAndEpochAreOneKey() {
+			var a = new Datum { ComponentID = "Brimeto:5", ReferenceEpoch = 2000, EllipsoidID = "Brimeto:1", DisplacementModelIDs = new List<string> { "Brimeto:9" } };
+			var b = new Datum { ComponentID = "Brimeto:5", ReferenceEpoch = 2000, EllipsoidID = "Brimeto:2", DisplacementModelIDs = new List<string> { "Brimeto:9" } };
+			Assert.Single( new HashSet<Datum> { a, b } );
+			service.SaveComponents( new[] { a, b } );
+			Assert.Equal( "Brimeto:1", service.GetComponent<Datum>( "Brimeto:5" ).EllipsoidID );
 		}
 
 		[Fact]

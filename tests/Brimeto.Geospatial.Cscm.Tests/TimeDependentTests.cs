@@ -27,6 +27,11 @@ namespace Brimeto.Geospatial.Cscm.Tests {
  <gml:identifier codeSpace='PeterBird'>PeterBird:PA</gml:identifier><gml:name>Pacific</gml:name>
  <gml:Polygon gml:id='PA.1'><gml:exterior><gml:LinearRing><gml:posList>-20 175 -20 -175 20 -175 20 175 -20 175</gml:posList></gml:LinearRing></gml:exterior></gml:Polygon>
 </Plate>";
+		// A plate whose ring goes west around the south pole, crossing 180 degrees once.
+		const string AntarcticGml = @"<Plate xmlns:gml='http://www.opengis.net/gml/3.2' gml:id='AN'>
+ <gml:identifier codeSpace='PeterBird'>PeterBird:AN</gml:identifier><gml:name>Antarctica</gml:name>
+ <gml:Polygon gml:id='AN.1'><gml:exterior><gml:LinearRing><gml:posList>-60 -175 -60 175 -60 90 -60 0 -60 -90 -60 -175</gml:posList></gml:LinearRing></gml:exterior></gml:Polygon>
+</Plate>";
 
 		public TimeDependentTests() {
 			connection.Open();
@@ -117,6 +122,13 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 		}
 
 		[Fact]
+		public void NoRftibForADatumWithNoTimeDependentTransformation() {
+			Import( service, geodata, File.ReadAllText( Path.Combine( Data, "tdtd.xml" ) ).Replace( "</KinematicDatums>",
+				"<KinematicDatum><Name>GDA2020</Name><SystemID>3</SystemID><Realization>GDA2020</Realization></KinematicDatum></KinematicDatums>" ) );
+			Assert.Null( service.GetRFTIB( "Brimeto:900001", "Brimeto:900003" ) );
+		}
+
+		[Fact]
 		public void TectonicPlateGmlImportStoresItsAreaAndPlate() {
 			service.UpdateFromTectonicPlateGml( Text( PlateGml ), "/plates/PA.gml", "plates", "tester" );
 			var plate = service.GetComponent<TectonicPlate>( "PeterBird:PA" );
@@ -135,6 +147,11 @@ namespace Brimeto.Geospatial.Cscm.Tests {
 			Assert.Single( At<TectonicPlate>( -15, -177 ) );
 			Assert.Single( At<TectonicPlate>( 15, 177 ) );
 			Assert.Empty( At<TectonicPlate>( 15, -174.9 ) );
+			// A ring around the pole that goes west across 180 degrees holds the points south of it, at any longitude.
+			service.UpdateFromTectonicPlateGml( Text( AntarcticGml ), "AN.gml" );
+			Assert.Equal( new[] { "PeterBird:AN" }, At<TectonicPlate>( -80, 100 ) );
+			Assert.Equal( new[] { "PeterBird:AN" }, At<TectonicPlate>( -80, -100 ) );
+			Assert.Empty( At<TectonicPlate>( -50, 100 ) );
 			// A datum follows its polygon, not its box: the second point is in the box, just outside the ring. The smallest comes first.
 			Assert.Equal( new[] { "Brimeto:900002", "Brimeto:900001" }, At<Datum>( -44, 172 ) );
 			Assert.Equal( new[] { "Brimeto:900001" }, At<Datum>( -35, 171.4 ) );

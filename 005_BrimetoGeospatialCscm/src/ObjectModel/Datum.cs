@@ -20,13 +20,13 @@ namespace Brimeto.Geospatial.Cscm.ObjectModel
         public override ComponentType Type => ComponentType.Datum;
 
         /// <summary>
-        /// Starts as null; within this class it is read only when building the hash code.
+        /// Starts as null; the realization name read from a TDTD file.
         /// </summary>
         internal string realization = null;
 
         /// <summary>
-        /// Has no initializer, so it stays null until assigned; this class reads it only in
-        /// GetHashCode.
+        /// Has no initializer, so it stays null until assigned; the displacement model names read
+        /// from a TDTD file.
         /// </summary>
         internal List<string> displacementModelNames;
 
@@ -137,19 +137,11 @@ namespace Brimeto.Geospatial.Cscm.ObjectModel
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            // Combines the fields in this fixed order; the lists go through the default comparer,
-            // so their hash follows the list instance rather than its contents.
+            // Combines the fields that Equals compares, so equal datums share a hash code.
             var hash = new HashCode();
             hash.Add(Type);
-            hash.Add(EllipsoidID);
-            hash.Add(DefaultStaticTransformationID);
-            hash.Add(IsDynamic);
-            hash.Add(CorrelativeDatumComponentID);
+            hash.Add(ComponentID);
             hash.Add(ReferenceEpoch);
-            hash.Add(DisplacementModelIDs);
-            hash.Add(OtherInfo);
-            hash.Add(realization);
-            hash.Add(displacementModelNames);
             return hash.ToHashCode();
         }
 

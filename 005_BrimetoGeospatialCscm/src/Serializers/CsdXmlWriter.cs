@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Linq;
 using Brimeto.Geospatial.Cscm.ObjectModel;
@@ -38,8 +39,8 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                     XmlElement ev = doc.CreateElement("Ellipsoid"); e.AppendChild(ev);
                     AddSimpleNode("Name", ee.Name, ev);
                     AddSimpleNode("SystemID", Component.BaseID(ee.ComponentID), ev);
-                    AddSimpleNode("SemiMajorAxis", ee.SemiMajorAxis.ToString("#.###################"), ev);
-                    AddSimpleNode("SemiMinorAxis", ee.SemiMinorAxis.ToString("#.###################"), ev);
+                    AddSimpleNode("SemiMajorAxis", ee.SemiMajorAxis.ToString("#.###################", CultureInfo.InvariantCulture), ev);
+                    AddSimpleNode("SemiMinorAxis", ee.SemiMinorAxis.ToString("#.###################", CultureInfo.InvariantCulture), ev);
                     foreach (ComponentAlias ca in ea.Where(a => a.ComponentID == ee.ComponentID))
                     {
                         AddSimpleNode("EllipsoidEPSG", ca.AliasCode, ev);
@@ -123,7 +124,8 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                 ea = componentService.ListAliases<Zone>(Authority.EPSG);
                 XmlElement zoneGroups = doc.CreateElement("ZoneGroups"); root.AppendChild(zoneGroups);
                 IDictionary<string, string> geoidMap = geoids.ToDictionary(g => g.ComponentID, g => g.Name);
-                IDictionary<string, DatumTransformation> dtMap = transformations.ToDictionary(dt => dt.ComponentID, dt => dt);
+                // A zone may name a time-dependent transformation, which the datums above leave out.
+                IDictionary<string, DatumTransformation> dtMap = componentService.ListComponents<DatumTransformation>().ToDictionary(dt => dt.ComponentID, dt => dt);
                 foreach (ZoneGroup zonegroup in componentService.ListComponents<ZoneGroup>())
                 {
                     XmlElement zg = doc.CreateElement("ZoneGroup"); zoneGroups.AppendChild(zg);
@@ -254,10 +256,15 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                 j += 1;
                 rseconds = 0;
             }
+            if (j == 60)
+            {
+                i += 1;
+                j = 0;
+            }
 
             string sign = isNegative ? "-" : "";
 
-            return sign + string.Format("{0:#0} {1:00} {2:00.##}", i, j, rseconds);
+            return sign + string.Format(CultureInfo.InvariantCulture, "{0:#0} {1:00} {2:00.##}", i, j, rseconds);
         }
     }
 }

@@ -99,6 +99,11 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 				}
 			}
 
+			if (!path2.ContainsKey(fromDatumName) || !path2.ContainsKey(toDatumName))
+			{
+				// A datum with no time-dependent transformation is on no path.
+				return null;
+			}
 			string startDatum = path2[fromDatumName].Count < path2[toDatumName].Count ? fromDatumName : toDatumName;
 			string endDatum = startDatum == fromDatumName ? toDatumName : fromDatumName;
 			Trace.WriteLine(string.Format("find transformations from from {0} to {1}", startDatum, endDatum));
@@ -254,9 +259,9 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 					return ms.ToSByteArray();
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				throw ex;
+				throw;
 			}
 		}
 

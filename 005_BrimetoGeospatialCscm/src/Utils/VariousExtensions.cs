@@ -46,12 +46,15 @@ namespace Brimeto.Geospatial.Cscm.Utils
                         // -60 gives -91. Before this, kk is 0 only when that first vertex lies
                         // exactly at -180, in which case piece 0 is taken first; otherwise piece 1
                         // leads.
+                        // The corners go from the side of the meridian where the joined pieces
+                        // end to the side where they start, so the ring does not cross itself.
                         double latStart = (polygon[0][0].Lat < 0) ? -91 : 91;
                         var cc = new List<LatLon>();
                         cc.AddRange(polygon[kk]);
                         cc.AddRange(polygon[1 - kk]);
-                        cc.Add(new LatLon() { Lon = 180, Lat = latStart });
-                        cc.Add(new LatLon() { Lon = -180, Lat = latStart });
+                        double lonEnd = cc[cc.Count - 1].Lon;
+                        cc.Add(new LatLon() { Lon = lonEnd, Lat = latStart });
+                        cc.Add(new LatLon() { Lon = -lonEnd, Lat = latStart });
                         // Repeating the first vertex closes the ring, which PointIsContained
                         // relies on when it walks Count-1 edges.
                         cc.Add(cc[0]);
