@@ -85,9 +85,9 @@ namespace Connect.Core.API.Converters {
 				};
 				// The match is on the exact type, so a subclass of File or Folder throws.
 				if( value.GetType() == typeof( File ) ) {
-					JSONData = JsonConvert.SerializeObject( value as File, typeof( File ), settings );
+					JSONData = JsonConvert.SerializeObject( value, typeof( File ), settings );
 				} else if( value.GetType() == typeof( Folder ) ) {
-					JSONData = JsonConvert.SerializeObject( value as Folder, typeof( Folder ), settings );
+					JSONData = JsonConvert.SerializeObject( value, typeof( Folder ), settings );
 				} else {
 					throw new ArgumentException( string.Format( "Unknown storage type found: {0}", value.GetType() ) );
 				}
