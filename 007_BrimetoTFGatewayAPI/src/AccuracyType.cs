@@ -1,6 +1,6 @@
 /*
- * The kind of accuracy a GNSS construction requires; no member is named by the files, so a value
- * travels as its number.
+ * The kind of accuracy a GNSS construction requires; it has no named member, so a value travels
+ * as its number.
  */
 namespace Brimeto.TFGateway.API
 {

@@ -625,7 +625,7 @@ namespace Brimeto.TFGateway.API
             // The check short-circuits: with optional false, value.Equals is never called, so null
             // strings are stored. With optional true, a null Nullable compares equal to default
             // and is dropped; a null reference-type value would throw here, and the optional
-            // callers shown pass only value types.
+            // callers in this class pass only value types.
             if (!optional || !value.Equals(default(T)))
             {
                 Metadata.Add(key, value);
