@@ -104,21 +104,21 @@ namespace Connect.Maps.WebAPI.DTOs.Template.JSONConverters
                 case FieldType.PageHeader:
                     return bag.ToObject<PageHeaderModel>();
                 case FieldType.Autofield:
-                    var fieldModel = TemplateParsingHelpers.GetRequired<AutoFieldModelType>(bag, bag[nameof(AutoFieldModel.ModelType)] != null
+                    var autoFieldType = TemplateParsingHelpers.GetRequired<AutoFieldModelType>(bag, bag[nameof(AutoFieldModel.ModelType)] != null
                         ? nameof(AutoFieldModel.ModelType)
                         : "modelType");
-                    if (fieldModel == AutoFieldModelType.CreationDateTime || fieldModel == AutoFieldModelType.UpdateDateTime)
+                    if (autoFieldType == AutoFieldModelType.CreationDateTime || autoFieldType == AutoFieldModelType.UpdateDateTime)
                     {
                         return bag.ToObject<DateTimeAutoFieldModel>();
                     }
-                    else if (fieldModel == AutoFieldModelType.EstimatedAccuracy ||
-                            fieldModel == AutoFieldModelType.GeometryLength ||
-                            fieldModel == AutoFieldModelType.GeometryArea ||
-                            fieldModel == AutoFieldModelType.EstimatedVerticalPrecision)
+                    else if (autoFieldType == AutoFieldModelType.EstimatedAccuracy ||
+                            autoFieldType == AutoFieldModelType.GeometryLength ||
+                            autoFieldType == AutoFieldModelType.GeometryArea ||
+                            autoFieldType == AutoFieldModelType.EstimatedVerticalPrecision)
                     {
                         return bag.ToObject<MeasureAutoFieldModel>();
                     }
-                    else if (fieldModel == AutoFieldModelType.Increment)
+                    else if (autoFieldType == AutoFieldModelType.Increment)
                     {
                         return bag.ToObject<IncrementAutoFieldModel>();
                     }
