@@ -1,5 +1,5 @@
 /*
- * Six zero-based background map choices; the trailing comma changes nothing.
+ * Six zero-based background map choices.
  */
 namespace Connect.Maps.WebAPI.DTOs.Enums
 {

@@ -1,5 +1,5 @@
 /*
- * Numbered 1 to 3, so 0 matches no member; the trailing comma changes nothing.
+ * Numbered 1 to 3, so 0 matches no member.
  */
 namespace Connect.Maps.WebAPI.DTOs.Enums
 {

@@ -75,8 +75,7 @@ namespace Connect.Maps.WebAPI.DTOs.Filters
             AssociationRule,
 
             /// <summary>
-            /// WorkspaceId carries Id and Filter but no SortBy; C# allows the trailing comma after
-            /// it, and it changes nothing.
+            /// WorkspaceId carries Id and Filter but no SortBy.
             /// </summary>
             [Id, Filter]
             WorkspaceId,
