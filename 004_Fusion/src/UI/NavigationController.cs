@@ -53,7 +53,7 @@ namespace Fusion.UI
 		[Category( "UI Composition" )]
 		public object HomeViewParameter
 		{
-			get { return ( object )GetValue( HomeViewParameterProperty ); }
+			get { return GetValue( HomeViewParameterProperty ); }
 			set { SetValue( HomeViewParameterProperty, value ); }
 		}
 		#endregion

@@ -205,7 +205,7 @@ namespace Fusion.UI
         {
             get
             {
-                return (object)this.GetValue(CommandParameterProperty);
+                return this.GetValue(CommandParameterProperty);
             }
 
             set
