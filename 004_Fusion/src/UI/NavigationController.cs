@@ -160,15 +160,13 @@ namespace Fusion.UI
 				}
 				CurrentPage = page;
 				CanNavigateBack = pages.Count > 0;
-				{
-					// Clearing returns SlideDirection to None and NextPage to null. The forced
-					// layout pass sizes the new page at once.
-					ClearValue( SlideDirectionPropertyKey );
-					ClearValue( NextPagePropertyKey );
-					InvalidateMeasure();
-					InvalidateArrange();
-					UpdateLayout();
-				}
+				// Clearing returns SlideDirection to None and NextPage to null. The forced
+				// layout pass sizes the new page at once.
+				ClearValue( SlideDirectionPropertyKey );
+				ClearValue( NextPagePropertyKey );
+				InvalidateMeasure();
+				InvalidateArrange();
+				UpdateLayout();
 			}
 		}
 
@@ -185,15 +183,11 @@ namespace Fusion.UI
 					{
 						return;
 					}
-					{
-						model.Navigation = null;
-					}
+					model.Navigation = null;
 				}
-				{
-					// Peek reads the page to restore without removing it; the pop follows once
-					// that page's model has been notified.
-					model = pages.Peek().DataContext as NavigationViewModel;
-				}
+				// Peek reads the page to restore without removing it; the pop follows once
+				// that page's model has been notified.
+				model = pages.Peek().DataContext as NavigationViewModel;
 				if ( model != null )
 				{
 					model.Navigation = this;
@@ -211,13 +205,11 @@ namespace Fusion.UI
 					await Task.Delay( AnimationDelay );
 					NextPage = null;
 				}
-				{
-					ClearValue( SlideDirectionPropertyKey );
-					ClearValue( NextPagePropertyKey );
-					InvalidateMeasure();
-					InvalidateArrange();
-					UpdateLayout();
-				}
+				ClearValue( SlideDirectionPropertyKey );
+				ClearValue( NextPagePropertyKey );
+				InvalidateMeasure();
+				InvalidateArrange();
+				UpdateLayout();
 			}
 		}
 
@@ -247,13 +239,11 @@ namespace Fusion.UI
 					pages.Clear();
 					CurrentPage = page;
 					CanNavigateBack = pages.Count > 0;
-					{
-						ClearValue( SlideDirectionPropertyKey );
-						ClearValue( NextPagePropertyKey );
-						InvalidateMeasure();
-						InvalidateArrange();
-						UpdateLayout();
-					}
+					ClearValue( SlideDirectionPropertyKey );
+					ClearValue( NextPagePropertyKey );
+					InvalidateMeasure();
+					InvalidateArrange();
+					UpdateLayout();
 				}
 			}
 		}
