@@ -180,10 +180,10 @@ namespace Fusion.UI
 			}
 
 			var totalHeight = comboActualHeight + dropDownHeight;
-			var AssociatedObject = (HwndSource)PresentationSource.FromVisual(combo);
-			if (AssociatedObject != null && border != null)
+			var source = (HwndSource)PresentationSource.FromVisual(combo);
+			if (source != null && border != null)
 			{
-				var screen = System.Windows.Forms.Screen.FromHandle(AssociatedObject.Handle);
+				var screen = System.Windows.Forms.Screen.FromHandle(source.Handle);
 				var toggleButton = combo.Template.FindName("ToggleButton", combo) as ToggleButton;
 				if (toggleButton != null)
 				{
@@ -244,10 +244,10 @@ namespace Fusion.UI
 			}
 
 			var totalHeight = searchBox.ActualHeight + dropDownHeight;
-			var AssociatedObject = (HwndSource)PresentationSource.FromVisual(searchBox);
-			if (AssociatedObject != null && popupBorder != null)
+			var source = (HwndSource)PresentationSource.FromVisual(searchBox);
+			if (source != null && popupBorder != null)
 			{
-				var screen = System.Windows.Forms.Screen.FromHandle(AssociatedObject.Handle);
+				var screen = System.Windows.Forms.Screen.FromHandle(source.Handle);
 				var currentRelativePoint = searchBox.PointToScreen(new Point(0, totalHeight));
 				var activeborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.Active"];
 				var activeUpborderThickness = (Thickness)Application.Current.Resources["Theme.ComboBox.BorderThickness.ActiveUp"];
@@ -716,8 +716,8 @@ namespace Fusion.UI
 					const int WM_NCACTIVATE = 134;
 					if (msg == WM_NCACTIVATE)
 					{
-						bool flag = wParam != IntPtr.Zero;
-						window.SetCurrentValue(BindableIsActiveProperty, flag);
+						bool active = wParam != IntPtr.Zero;
+						window.SetCurrentValue(BindableIsActiveProperty, active);
 					}
 					return IntPtr.Zero;
 				});
@@ -2237,9 +2237,9 @@ namespace Fusion.UI
 		{
 			if (e.Match(Key.Return, ModifierKeys.None))
 			{
-				var focusedElement = Window.GetWindow(sender as DependencyObject);
-				if (focusedElement != null)
-					focusedElement.Focus();
+				var window = Window.GetWindow(sender as DependencyObject);
+				if (window != null)
+					window.Focus();
 			}
 		}
 
