@@ -1771,7 +1771,7 @@ namespace Fusion.UI
 			var verticalBar = scrollViewer.ComputedVerticalScrollBarVisibility == Visibility.Visible;
 			if (scrollViewer.ComputedHorizontalScrollBarVisibility == Visibility.Visible && (!verticalBar || shiftDown))
 			{
-				int numLines = Math.Abs(e.Delta / 120) * System.Windows.SystemParameters.WheelScrollLines;
+				int numLines = Math.Abs(e.Delta / Mouse.MouseWheelDeltaForOneLine) * System.Windows.SystemParameters.WheelScrollLines;
 				int wheelDelta = (scrollViewer.FlowDirection == System.Windows.FlowDirection.RightToLeft) ? -e.Delta : e.Delta;
 				for (int i = 0; i < numLines; ++i)
 				{
