@@ -377,14 +377,14 @@ namespace Fusion.UI
                         Attrib.Float3, Attrib.Float2);
 
                     this.marker.Begin(Construct.Triangles, 4, 6);
-                    int a = 20;
-                    this.marker.Float3(-a, 0, +a);
+                    int halfSize = 20;
+                    this.marker.Float3(-halfSize, 0, +halfSize);
                     this.marker.Float2(0, 0);
-                    this.marker.Float3(+a, 0, +a);
+                    this.marker.Float3(+halfSize, 0, +halfSize);
                     this.marker.Float2(1, 0);
-                    this.marker.Float3(+a, 0, -a);
+                    this.marker.Float3(+halfSize, 0, -halfSize);
                     this.marker.Float2(1, 1);
-                    this.marker.Float3(-a, 0, -a);
+                    this.marker.Float3(-halfSize, 0, -halfSize);
                     this.marker.Float2(0, 1);
                     this.marker.Index3(0, 1, 2, 0);
                     this.marker.Index3(0, 2, 3, 0);
@@ -564,18 +564,18 @@ namespace Fusion.UI
                         let x = new
                         {
                             geometry = geometry,
-                            distance1 = ray.Intersects(geometry.BoundingBox)
+                            distance = ray.Intersects(geometry.BoundingBox)
                         }
-                        where x.distance1.HasValue
+                        where x.distance.HasValue
                         where filter == null || filter(this, x.geometry.Entity)
-                        orderby x.distance1
+                        orderby x.distance
                         let y = new
                         {
                             x.geometry,
-                            distance2 = ray.Intersects(x.geometry, this.clipPlanes)
+                            hitDistance = ray.Intersects(x.geometry, this.clipPlanes)
                         }
-                        where y.distance2.HasValue
-                        select (Float3?)(ray * y.distance2)
+                        where y.hitDistance.HasValue
+                        select (Float3?)(ray * y.hitDistance)
                     ).FirstOrDefault();
             }
 
