@@ -37,9 +37,9 @@ namespace Fusion.Features.Panels
 
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			var s = new Size(0, 0);
+			var size = new Size(0, 0);
 			uniformSizeCount = InternalChildren.OfType<FrameworkElement>().Count(i => i.Visibility != Visibility.Collapsed);
-			var fixedByAuto = GetHasFixedSize(this);
+			var hasFixedSize = GetHasFixedSize(this);
 			foreach (FrameworkElement child in InternalChildren)
 			{
 				if (child.Visibility == Visibility.Collapsed) continue;
@@ -49,10 +49,10 @@ namespace Fusion.Features.Panels
 					{
 						var desiredHeight = child.GetDesiredHeight();
 						child.Measure(new Size(availableSize.Width,
-							GetMaximumSize(availableSize.Height, desiredHeight, fixedByAuto)));
-						s.Width += child.DesiredSize.Width;
-						s.Height = Math.Max(s.Height, GetPreferredSize(availableSize.Height, child.DesiredSize.Height,
-							desiredHeight, fixedByAuto));
+							GetMaximumSize(availableSize.Height, desiredHeight, hasFixedSize)));
+						size.Width += child.DesiredSize.Width;
+						size.Height = Math.Max(size.Height, GetPreferredSize(availableSize.Height, child.DesiredSize.Height,
+							desiredHeight, hasFixedSize));
 						--uniformSizeCount;
 					}
 				}
@@ -62,10 +62,10 @@ namespace Fusion.Features.Panels
 					{
 						var desiredWidth = child.GetDesiredWidth();
 						child.Measure(new Size(
-							GetMaximumSize(availableSize.Width, desiredWidth, fixedByAuto), availableSize.Height));
-						s.Height += child.DesiredSize.Height;
-						s.Width = Math.Max(s.Width, GetPreferredSize(availableSize.Width,
-							child.DesiredSize.Width, desiredWidth, fixedByAuto));
+							GetMaximumSize(availableSize.Width, desiredWidth, hasFixedSize), availableSize.Height));
+						size.Height += child.DesiredSize.Height;
+						size.Width = Math.Max(size.Width, GetPreferredSize(availableSize.Width,
+							child.DesiredSize.Width, desiredWidth, hasFixedSize));
 						--uniformSizeCount;
 					}
 				}
@@ -74,14 +74,14 @@ namespace Fusion.Features.Panels
 			if (Orientation == Orientation.Horizontal)
 			{
 				if (uniformSizeCount > 0)
-					availableSize.Width = Math.Max(0, availableSize.Width - s.Width) / uniformSizeCount;
-				fixedSize = s.Width;
+					availableSize.Width = Math.Max(0, availableSize.Width - size.Width) / uniformSizeCount;
+				fixedSize = size.Width;
 			}
 			else
 			{
 				if (uniformSizeCount > 0)
-					availableSize.Height = Math.Max(0, availableSize.Height - s.Height) / uniformSizeCount;
-				fixedSize = s.Height;
+					availableSize.Height = Math.Max(0, availableSize.Height - size.Height) / uniformSizeCount;
+				fixedSize = size.Height;
 			}
 			
 			foreach (FrameworkElement child in InternalChildren)
@@ -93,10 +93,10 @@ namespace Fusion.Features.Panels
 					{
 						var desiredHeight = child.GetDesiredHeight();
 						child.Measure(new Size(availableSize.Width,
-							GetMaximumSize(availableSize.Height, desiredHeight, fixedByAuto)));
-						s.Width += child.DesiredSize.Width;
-						s.Height = Math.Max(s.Height, GetPreferredSize(availableSize.Height, child.DesiredSize.Height,
-							desiredHeight, fixedByAuto));
+							GetMaximumSize(availableSize.Height, desiredHeight, hasFixedSize)));
+						size.Width += child.DesiredSize.Width;
+						size.Height = Math.Max(size.Height, GetPreferredSize(availableSize.Height, child.DesiredSize.Height,
+							desiredHeight, hasFixedSize));
 					}
 				}
 				else
@@ -105,15 +105,15 @@ namespace Fusion.Features.Panels
 					{
 						var desiredWidth = child.GetDesiredWidth();
 						child.Measure(new Size(
-							GetMaximumSize(availableSize.Width, desiredWidth, fixedByAuto), availableSize.Height));
-						s.Height += child.DesiredSize.Height;
-						s.Width = Math.Max(s.Width, GetPreferredSize(availableSize.Width,
-							child.DesiredSize.Width, desiredWidth, fixedByAuto));
+							GetMaximumSize(availableSize.Width, desiredWidth, hasFixedSize), availableSize.Height));
+						size.Height += child.DesiredSize.Height;
+						size.Width = Math.Max(size.Width, GetPreferredSize(availableSize.Width,
+							child.DesiredSize.Width, desiredWidth, hasFixedSize));
 					}
 				}
 			}
 
-			return s;
+			return size;
 		}
 
 		protected override Size ArrangeOverride(Size finalSize)
