@@ -521,10 +521,10 @@ namespace Fusion.Features.Panels {
 
     private static void OnLayoutPanelChanged(DependencyObject element, DependencyPropertyChangedEventArgs e) {
       ContentPanel contentPanel = element as ContentPanel;
-      LayoutPanel layouPanel = e.NewValue as LayoutPanel;
+      LayoutPanel layoutPanel = e.NewValue as LayoutPanel;
             
-      if (contentPanel != null && layouPanel != null) {
-        contentPanel.lastLayoutPanel = layouPanel;
+      if (contentPanel != null && layoutPanel != null) {
+        contentPanel.lastLayoutPanel = layoutPanel;
       }
     }
 
