@@ -395,27 +395,27 @@ namespace Fusion.UI
                 position = position * 6;
 
                 var farbintervall = position / 255;
-                var position2 = (byte)(position % 255);
+                var offset = (byte)(position % 255);
 
-                byte pos1 = position2;
-                byte pos2 = (byte)(255 - position2);
+                byte rising = offset;
+                byte falling = (byte)(255 - offset);
 
                 switch ((int)farbintervall)
                 {
                     case 0:
-                        return Color.FromArgb(255, 255, pos1, 0);
+                        return Color.FromArgb(255, 255, rising, 0);
                     case 1:
-                        return Color.FromArgb(255, pos2, 255, 0);
+                        return Color.FromArgb(255, falling, 255, 0);
                     case 2:
-                        return Color.FromArgb(255, 0, 255, pos1);
+                        return Color.FromArgb(255, 0, 255, rising);
                     case 3:
-                        return Color.FromArgb(255, 0, pos2, 255);
+                        return Color.FromArgb(255, 0, falling, 255);
                     case 4:
-                        return Color.FromArgb(255, pos1, 0, 255);
+                        return Color.FromArgb(255, rising, 0, 255);
                     case 5:
-                        return Color.FromArgb(255, 255, 0, pos2);
+                        return Color.FromArgb(255, 255, 0, falling);
                     case 6:
-                        return Color.FromArgb(255, 255, pos1, 0);
+                        return Color.FromArgb(255, 255, rising, 0);
                     default:
                         return Color.FromArgb(0, 0, 0, 0);
                 }
