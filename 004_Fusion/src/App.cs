@@ -133,7 +133,7 @@ namespace Fusion {
     /// </summary>
     private static bool restartRequested;
     /// <summary>
-    /// Remote object server created by Start1 for the length of the run. Besides publishing
+    /// Remote object server created by StartInstance for the length of the run. Besides publishing
     /// services, being non-null makes a second Start call throw.
     /// </summary>
     private static RemoteObject.Server server;
@@ -2042,7 +2042,7 @@ namespace Fusion {
       if (application == null)
         throw new ArgumentNullException("application");
 
-      // server is assigned by Start1 and never cleared, so after one run, even a finished one, a
+      // server is assigned by StartInstance and never cleared, so after one run, even a finished one, a
       // second call throws.
       if (server != null)
         throw new InvalidOperationException("Application can be started only once.");
@@ -2141,9 +2141,9 @@ namespace Fusion {
 
       Trace.TraceInformation(startupInformation.ToString());
 
-      // Blocks for the whole run: Start1 returns only after the run loop has ended and the domain
+      // Blocks for the whole run: StartInstance returns only after the run loop has ended and the domain
       // logic thread, recovery registration and server have been disposed.
-      Start1(application);
+      StartInstance(application);
 
       var metrics = new StringBuilder().AppendLine("Performance metrics:");
 
@@ -2186,7 +2186,7 @@ namespace Fusion {
     /// passes its command-line arguments and exits without running. The mutex stays held until the
     /// first instance's run ends.
     /// </summary>
-    private static void Start1(App application) {
+    private static void StartInstance(App application) {
       if (RuntimeSettings.EnableSingleInstanceMode) {
         bool createdNew;
 
@@ -2196,7 +2196,7 @@ namespace Fusion {
             // running instance.
             using (server = new RemoteObject.Server(InstanceIdentifier, 10)) {
               server.Publish(new SingleInstanceActivator());
-              Start2(application);
+              StartWithRecoveryAndRestart(application);
               return;
             }
           }
@@ -2217,7 +2217,7 @@ namespace Fusion {
       // Without single-instance mode a server is still created under the per-process identifier,
       // so StartExternalService has a server to publish on.
       using (server = new RemoteObject.Server(InstanceIdentifier, 10)) {
-        Start2(application);
+        StartWithRecoveryAndRestart(application);
       }
     }
 
@@ -2225,15 +2225,15 @@ namespace Fusion {
     /// Recovery and restart stay registered for the whole run and are unregistered when it ends
     /// normally; the crash callback is the virtual Crashed method.
     /// </summary>
-    private static void Start2(App application) {
+    private static void StartWithRecoveryAndRestart(App application) {
       if (RuntimeSettings.EnableRecoveryAndRestart) {
         // One minute becomes the ping interval of the recovery registration.
         using (new RecoveryAndRestart(application.Crashed, RestartArgument, TimeSpan.FromMinutes(1))) {
-          Start3(application);
+          StartWithDomainLogicThread(application);
         }
       }
       else {
-        Start3(application);
+        StartWithDomainLogicThread(application);
       }
     }
 
@@ -2241,7 +2241,7 @@ namespace Fusion {
     /// The domain logic thread is created before the run loop and disposed after it, so work posted
     /// during the run always has a thread to run on.
     /// </summary>
-    private static void Start3(App application) {
+    private static void StartWithDomainLogicThread(App application) {
       using (new DomainLogicThread()) {
         ((Application)application).Run();
       }

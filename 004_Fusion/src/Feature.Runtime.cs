@@ -869,7 +869,7 @@ namespace Fusion {
           // the program.
           Win32.RegisterApplicationRestart(restartArgument, 0);
           // The recovery time becomes the ping interval in milliseconds; e.g. the one minute
-          // passed by Start2 gives 60000.
+          // passed by StartWithRecoveryAndRestart gives 60000.
           Win32.RegisterApplicationRecoveryCallback(StaticApplicationRecoveryCallback, IntPtr.Zero, (uint)recoveryTime.TotalMilliseconds, 0);
         }
       }
