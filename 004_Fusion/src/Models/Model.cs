@@ -341,23 +341,23 @@ namespace Fusion.Models
                     writer.WritePackedInt32(groupToId.GetValueOrDefault(entity.EntityGroup, -1));
                     entityToId.TryAdd(entity, i);
                 }
-                var claritiesToId = new Dictionary<Material, int>(Materials.Count);
+                var materialToId = new Dictionary<Material, int>(Materials.Count);
                 for (int i = 0, n = Materials.Count; i < n; ++i)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    var color = Materials[i];
+                    var material = Materials[i];
                     writer.Write(MA01);
-                    writer.Write(color.Color);
-                    writer.Write(color.DoubleSided);
-                    writer.Write(color.EnableLighting);
-                    claritiesToId.TryAdd(color, i);
+                    writer.Write(material.Color);
+                    writer.Write(material.DoubleSided);
+                    writer.Write(material.EnableLighting);
+                    materialToId.TryAdd(material, i);
                 }
                 foreach (var geometry in Geometries)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     writer.Write(GE01);
                     writer.WritePackedInt32(entityToId.GetValueOrDefault(geometry.Entity, -1));
-                    writer.WritePackedInt32(claritiesToId.GetValueOrDefault(geometry.Material, -1));
+                    writer.WritePackedInt32(materialToId.GetValueOrDefault(geometry.Material, -1));
                     writer.WritePackedInt32(geometry.Points.Count);
                     writer.WritePackedInt32(geometry.Faces.Count);
                     foreach (var point in geometry.Points)
