@@ -5,7 +5,7 @@ namespace Fusion.Models
 {
     /// <summary>
     /// A material describes how a <see cref="Geometry"/> behaves
-    /// when rendered in a <see cref="Fusion.Gui.View3D"/>
+    /// when rendered in a <see cref="Fusion.UI.ModelView"/>
     /// </summary>
     public sealed class Material : IEquatable<Material>
     {
