@@ -53,13 +53,13 @@ public class CommandHandler {
             })
             .Where(a => a.attribute != null)
             .Select(a => new { 
-                a = a,
+                candidate = a,
                 action = CreateDelegate(a.method)
             })
             .Where(a => a.action != null)
             .Select(a => new {
                 action = a.action,
-                attribute = a.a.attribute
+                attribute = a.candidate.attribute
             })
             .FirstOrDefault();
 
@@ -109,15 +109,15 @@ public class CommandHandler {
     private Action<object> CreateDelegate(MethodInfo method) {
         // Only void and exactly Task return types are bound, each with zero or one parameter;
         // Task<T>, other return types or more parameters give null, and the method is skipped.
-        var indexParameters = method.GetParameters().Length;
+        var parameterCount = method.GetParameters().Length;
         if (method.ReturnType == typeof(void)) {
-            if (indexParameters == 0) {
+            if (parameterCount == 0) {
                 var commandHandler = CreateDelegate<Action>(method);
                 if (commandHandler != null) {
                     // Wrapping drops the command parameter for parameterless methods.
                     return parameter => commandHandler();
                 }
-            } else if (indexParameters == 1) {
+            } else if (parameterCount == 1) {
                 var commandHandler = CreateDelegate<Action<object>>(method);
                 if (commandHandler != null) {
                     // A one-parameter method binds only if Action<object> fits it, in practice an
@@ -126,7 +126,7 @@ public class CommandHandler {
                 }
             }
         } else if (method.ReturnType == typeof(Task)) {
-            if (indexParameters == 0) {
+            if (parameterCount == 0) {
                 var commandHandler = CreateDelegate<Func<Task>>(method);
                 if (commandHandler != null) {
                     // The returned Task is not awaited: OnExecuted follows as soon as the method
@@ -134,7 +134,7 @@ public class CommandHandler {
                     // OnException.
                     return parameter => commandHandler();
                 }
-            } else if (indexParameters == 1) {
+            } else if (parameterCount == 1) {
                 var commandHandler = CreateDelegate<Func<object, Task>>(method);
                 if (commandHandler != null) {
                     return parameter => commandHandler(parameter);
