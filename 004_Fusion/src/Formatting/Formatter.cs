@@ -33,9 +33,9 @@ namespace Fusion.Formatting
         {
             return settings.Keys.Where(key => key.StartsWith(prefix))
                 .Select(key => new { key = key, start = prefix.Length })
-                .Select(a => new { a = a, end = a.key.LastIndexOf('.') })
-                .Where(a => a.a.start < a.end)
-                .Select(a => a.a.key.Substring(a.a.start, a.end - a.a.start))
+                .Select(a => new { entry = a, end = a.key.LastIndexOf('.') })
+                .Where(a => a.entry.start < a.end)
+                .Select(a => a.entry.key.Substring(a.entry.start, a.end - a.entry.start))
                 .Distinct();
         }
 
