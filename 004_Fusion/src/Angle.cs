@@ -31,9 +31,9 @@ public struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IForma
     public double Degrees { get { return ToDegrees(radians); } }
     public double Radians { get { return      radians;       } }
 
-    public double Sin { get { return (double)Math.Sin(radians); } }
-    public double Cos { get { return (double)Math.Cos(radians); } }
-    public double Tan { get { return (double)Math.Tan(radians); } }
+    public double Sin { get { return Math.Sin(radians); } }
+    public double Cos { get { return Math.Cos(radians); } }
+    public double Tan { get { return Math.Tan(radians); } }
 
 
     // Logical operator overloads
@@ -66,43 +66,42 @@ public struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IForma
         return v;
     }
     public static Angle operator + (Angle a, Angle b) {
-        // Object initializers set radians directly, skipping the degrees constructor; the double
-        // casts here and below leave the value unchanged.
-        return new Angle { radians = (double)(a.radians + b.radians) };
+        // Object initializers set radians directly, skipping the degrees constructor.
+        return new Angle { radians = a.radians + b.radians };
     }
 
     public static Angle operator - (Angle v) {
         return new Angle { radians = -v.radians };
     }
     public static Angle operator - (Angle a, Angle b) {
-        return new Angle { radians = (double)(a.radians - b.radians) };
+        return new Angle { radians = a.radians - b.radians };
     }
 
     /// <summary>
     /// Both operand orders exist so that 2 * a and a * 2 both compile.
     /// </summary>
     public static Angle operator * (double a, Angle b) {
-        return new Angle { radians = (double)(a * b.radians) };
+        return new Angle { radians = a * b.radians };
     }
     public static Angle operator * (Angle a, double b) {
-        return new Angle { radians = (double)(a.radians * b) };
+        return new Angle { radians = a.radians * b };
     }
     public static Angle operator / (Angle a, double b) {
-        return new Angle { radians = (double)(a.radians / b) };
+        return new Angle { radians = a.radians / b };
     }
     /// <summary>
     /// Dividing two angles gives a plain ratio, e.g. 90 degrees / 30 degrees = 3; Round relies on
     /// this.
     /// </summary>
     public static double operator / (Angle a, Angle b) {
-        return (double)(a.radians / b.radians);
+        return a.radians / b.radians;
     }
     /// <summary>
     /// The remainder takes the sign of the dividend, as C# double % does: 370 % 360 degrees gives
     /// 10 degrees and -370 % 360 gives -10.
     /// </summary>
     public static Angle operator % (Angle a, Angle b) {
-        return new Angle { radians = (double)(a.radians % b.radians) };
+        return new Angle { radians = a.radians % b.radians };
     }
 
 
@@ -147,13 +146,13 @@ public struct Angle : IComparable, IComparable<Angle>, IEquatable<Angle>, IForma
         return double.IsNaN(value.radians);
     }
     public static Angle Abs(Angle value) {
-        return new Angle { radians = (double)Math.Abs(value.radians) };
+        return new Angle { radians = Math.Abs(value.radians) };
     }
     public static Angle Max(Angle a, Angle b) {
-        return new Angle { radians = (double)Math.Max(a.radians, b.radians) };
+        return new Angle { radians = Math.Max(a.radians, b.radians) };
     }
     public static Angle Min(Angle a, Angle b) {
-        return new Angle { radians = (double)Math.Min(a.radians, b.radians) };
+        return new Angle { radians = Math.Min(a.radians, b.radians) };
     }
     public static Angle Round(Angle angle, Angle precision, RoundingMode roundingMode) {
         // Counts how many precision steps fit, rounds that count, then scales back. For 37 degrees
