@@ -119,11 +119,10 @@ public struct Camera : IEquatable<Camera>, INear<Camera> {
         // Applied in this order: translate by Position, rotate by Yaw about Y, by Pitch about X,
         // then translate by Offset. Matrix products don't commute, so reordering changes the
         // result. Field of view and scale factor take no part.
-        var model = Matrix.Translate(Position) *
-                    Matrix.RotateY(Yaw)        *
-                    Matrix.RotateX(Pitch)      *
-                    Matrix.Translate(Offset);
-        return model;
+        return Matrix.Translate(Position) *
+               Matrix.RotateY(Yaw)        *
+               Matrix.RotateX(Pitch)      *
+               Matrix.Translate(Offset);
     }
 
     // Custom equality members
