@@ -586,7 +586,7 @@ namespace Fusion {
 
           // The target URL comes back unchanged as a Uri; a malformed URL throws
           // UriFormatException.
-          return Task.FromResult((Uri)new Uri(targetUrl));
+          return Task.FromResult(new Uri(targetUrl));
         }
 
         /// <summary>
