@@ -39,8 +39,8 @@ public sealed class BufferedTraceListener : TraceListener {
             // Drops the oldest entry when the queue already holds BufferSize, so at 1000 it stays
             // at 1000; a BufferSize of zero or less still keeps one entry.
             if (rawEventBuffer.Count > BufferSize - 1) {
-                String cast = string.Empty;
-                rawEventBuffer.TryDequeue(out cast);
+                String oldest = string.Empty;
+                rawEventBuffer.TryDequeue(out oldest);
             }
             // Each entry ends with the newline added by AppendLine.
             rawEventBuffer.Enqueue(rawEventBuilder.ToString());
@@ -52,9 +52,9 @@ public sealed class BufferedTraceListener : TraceListener {
         // Lazy: entries leave the queue only as the result is enumerated, and fewer than count
         // come back once it runs empty.
         for (var i = 0; i < count; i++) {
-            String cast = string.Empty;
-            if (rawEventBuffer.TryDequeue(out cast)) {
-                yield return cast;
+            String entry = string.Empty;
+            if (rawEventBuffer.TryDequeue(out entry)) {
+                yield return entry;
             }
         }
     }
