@@ -308,7 +308,7 @@ namespace Fusion
 			Win32.AttachThreadInput(currentForegroundWindowThreadId, thisWindowThreadId, true);
 
 			//Set the window position
-			Win32.SetWindowPos(interopHelper.Handle, new IntPtr(0), 0, 0, 0, 0, (uint)(SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW));
+			Win32.SetWindowPos(interopHelper.Handle, new IntPtr(HWND_TOP), 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
 
 			//Detach the window thread from the current window's thread
 			Win32.AttachThreadInput(currentForegroundWindowThreadId, thisWindowThreadId, false);
