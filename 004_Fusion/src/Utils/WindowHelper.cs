@@ -30,7 +30,7 @@ namespace Fusion.Utils
             var bounds = window.RestoreBounds;
             if (displays.All(display => !display.WorkArea.IntersectsWith(bounds)))
             {
-                var display = displays.MinBy(display1 => RectToRectDistance(bounds, display1.WorkArea));
+                var display = displays.MinBy(candidate => RectToRectDistance(bounds, candidate.WorkArea));
                 var left = bounds.Left;
                 var top = bounds.Top;
                 if (bounds.Left <= display.WorkArea.Left)
