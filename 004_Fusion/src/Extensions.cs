@@ -457,13 +457,13 @@ namespace Fusion
 				var domain = domainKey[0] == '.' ? domainKey.Substring(1) : domainKey;
 
 				// 3) each domain entry holds a SortedList in m_list whose keys are the cookie paths
-				foreach (string c in ((SortedList)domains[domainName].GetType().InvokeMember("m_list", flags, null, domains[domainName], arguments)).Keys)
+				foreach (string path in ((SortedList)domains[domainName].GetType().InvokeMember("m_list", flags, null, domains[domainName], arguments)).Keys)
 				{
 
 					// get the Cookies in the CookieCollection
-					var tmp = cookieContainer.GetCookies(new Uri("https://" + domain + c));
+					var pathCookies = cookieContainer.GetCookies(new Uri("https://" + domain + path));
 
-					foreach (System.Net.Cookie cookie in tmp)
+					foreach (System.Net.Cookie cookie in pathCookies)
 					{
 						cookies.Add(cookie);
 					}
