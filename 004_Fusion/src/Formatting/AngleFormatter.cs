@@ -130,9 +130,9 @@ namespace Fusion.Formatting
                 return true;
             }
 
-            var n = 0d;
+            var number = 0d;
             var match = Regexes.DecimalFormat.Match(text);
-            if (match.Success && TryParseDouble(match.Groups[1].Value, out n))
+            if (match.Success && TryParseDouble(match.Groups[1].Value, out number))
             {
                 var unitSymbol = match.Groups[3].Value;
                 var unit = Unit;
@@ -143,7 +143,7 @@ namespace Fusion.Formatting
                     else if (unitSymbol == symbols.Radian)
                         unit = AngleUnit.Radians;
                 }
-                value = (unit == AngleUnit.Degrees) ? new Angle(n) : Angle.FromRadians(n);
+                value = (unit == AngleUnit.Degrees) ? new Angle(number) : Angle.FromRadians(number);
                 return true;
             }
 

@@ -65,21 +65,21 @@ namespace Fusion.Formatting
 				return symbols.Infinity;
 			if (Volume.IsNegativeInfinity(value))
 				return symbols.NegativeInfinity;
-			string s = value.To(FormatUnit).ToString(FormatString, FormatProvider);
+			string text = value.To(FormatUnit).ToString(FormatString, FormatProvider);
 			if (symbols == UnitSymbols.None)
-				return s;
+				return text;
 			switch (FormatUnit)
 			{
-				case VolumeUnit.CubicMillimeter: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMillimeter;
-				case VolumeUnit.CubicCentimeter: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicCentimeter;
-				case VolumeUnit.CubicMeter: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMeter;
-				case VolumeUnit.CubicInch: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicInch;
-				case VolumeUnit.CubicFoot: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicFoot;
-				case VolumeUnit.CubicYard: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicYard;
-				case VolumeUnit.Liter: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.Liter;
-				case VolumeUnit.Gallon: return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.Gallon;
+				case VolumeUnit.CubicMillimeter: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMillimeter;
+				case VolumeUnit.CubicCentimeter: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicCentimeter;
+				case VolumeUnit.CubicMeter: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMeter;
+				case VolumeUnit.CubicInch: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicInch;
+				case VolumeUnit.CubicFoot: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicFoot;
+				case VolumeUnit.CubicYard: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicYard;
+				case VolumeUnit.Liter: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.Liter;
+				case VolumeUnit.Gallon: return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.Gallon;
 			}
-			return s + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMillimeter;
+			return text + symbols.SeparatorBetweenNumberAndUnitSymbol + symbols.CubicMillimeter;
 		}
 		public override bool TryParse(string text, UnitSymbols symbols, out Volume value)
 		{
@@ -107,52 +107,52 @@ namespace Fusion.Formatting
 				value = new Volume(double.NegativeInfinity);
 				return true;
 			}
-			double x = 0;
+			double number = 0;
 			var decimalFormatMatch = Regexes.DecimalFormat.Match(text);
-			if (decimalFormatMatch.Success && TryParseDouble(decimalFormatMatch.Groups[1].Value, out x))
+			if (decimalFormatMatch.Success && TryParseDouble(decimalFormatMatch.Groups[1].Value, out number))
 			{
 				var unitText = decimalFormatMatch.Groups[3].Value;
 				if (unitText == symbols.CubicMillimeter)
 				{
-					value = Volume.From(x, VolumeUnit.CubicMillimeter);
+					value = Volume.From(number, VolumeUnit.CubicMillimeter);
 					return true;
 				}
 				if (unitText == symbols.CubicCentimeter)
 				{
-					value = Volume.From(x, VolumeUnit.CubicCentimeter);
+					value = Volume.From(number, VolumeUnit.CubicCentimeter);
 					return true;
 				}
 				if (unitText == symbols.CubicMeter)
 				{
-					value = Volume.From(x, VolumeUnit.CubicMeter);
+					value = Volume.From(number, VolumeUnit.CubicMeter);
 					return true;
 				}
 				if (unitText == symbols.CubicInch)
 				{
-					value = Volume.From(x, VolumeUnit.CubicInch);
+					value = Volume.From(number, VolumeUnit.CubicInch);
 					return true;
 				}
 				if (unitText == symbols.CubicFoot)
 				{
-					value = Volume.From(x, VolumeUnit.CubicFoot);
+					value = Volume.From(number, VolumeUnit.CubicFoot);
 					return true;
 				}
 				if (unitText == symbols.CubicYard)
 				{
-					value = Volume.From(x, VolumeUnit.CubicYard);
+					value = Volume.From(number, VolumeUnit.CubicYard);
 					return true;
 				}
 				if (unitText == symbols.Liter)
 				{
-					value = Volume.From(x, VolumeUnit.Liter);
+					value = Volume.From(number, VolumeUnit.Liter);
 					return true;
 				}
 				if (unitText == symbols.Gallon)
 				{
-					value = Volume.From(x, VolumeUnit.Gallon);
+					value = Volume.From(number, VolumeUnit.Gallon);
 					return true;
 				}
-				value = Volume.From(x, Unit);
+				value = Volume.From(number, Unit);
 				return true;
 			}
 			value = new Volume();
