@@ -964,9 +964,9 @@ namespace Fusion {
       return GetFiles(path, searchPattern, recursive)
         .Select(file => new { file, assembly = GetAssembly(file) })
         .Where(a => a.assembly != null)
-        .SelectMany(a => GetExportedTypes(a.assembly), (a, type) => new { a, type })
+        .SelectMany(a => GetExportedTypes(a.assembly), (a, type) => new { a.file, type })
         .Where(a => typeof(Feature).IsAssignableFrom(a.type) && !a.type.IsAbstract)
-        .Select(a => new { a, feature = GetInstance(a.type) })
+        .Select(a => new { a.type, feature = GetInstance(a.type) })
         .Where(a => a.feature != null)
         .Select(a => a.feature);
     }
@@ -1682,7 +1682,7 @@ namespace Fusion {
           // are not RoutedCommand instances are skipped. The change affects the whole process.
           types
             .SelectMany(type => type.GetProperties(BindingFlags.Static | BindingFlags.Public), (type, property) => new { type, property })
-            .Select(a => new { a = a, command = a.property.GetValue(null) as RoutedCommand })
+            .Select(a => new { a.property, command = a.property.GetValue(null) as RoutedCommand })
             .Where(a => a.command != null && !allowed.Contains(a.command))
             .Select(a => a.command)
             .ForEach(i => i.InputGestures.Clear());
