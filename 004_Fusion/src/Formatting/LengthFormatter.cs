@@ -281,18 +281,18 @@ namespace Fusion.Formatting
 
             if (!string.IsNullOrEmpty(text))
             {
-                var t = text.Trim();
+                var trimmed = text.Trim();
 
                 var isNegative = false;
-                if (t.StartsWith("-", StringComparison.CurrentCultureIgnoreCase))
+                if (trimmed.StartsWith("-", StringComparison.CurrentCultureIgnoreCase))
                 {
                     isNegative = true;
-                    t = t.Remove(0, 1).Trim();
+                    trimmed = trimmed.Remove(0, 1).Trim();
                 }
-                else if (t.StartsWith("+", StringComparison.CurrentCultureIgnoreCase))
+                else if (trimmed.StartsWith("+", StringComparison.CurrentCultureIgnoreCase))
                 {
                     isNegative = false;
-                    t = t.Remove(0, 1).Trim();
+                    trimmed = trimmed.Remove(0, 1).Trim();
                 }
 
                 Func<string, double?> parseNumber = (s) =>
@@ -313,7 +313,7 @@ namespace Fusion.Formatting
 
                 for (int i = 0; i < FractionalFormat.Length; ++i)
                 {
-                    var match = FractionalFormat[i].Match(t);
+                    var match = FractionalFormat[i].Match(trimmed);
 
                     if (match.Success)
                     {
@@ -400,7 +400,7 @@ namespace Fusion.Formatting
                 }
 
                 double number = 0;
-                var decimalMatch = Regexes.DecimalFormat.Match(t);
+                var decimalMatch = Regexes.DecimalFormat.Match(trimmed);
 
                 if (decimalMatch.Success && TryParseDouble(decimalMatch.Groups[1].Value, out number))
                 {
