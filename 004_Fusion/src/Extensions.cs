@@ -308,7 +308,7 @@ namespace Fusion
 			Win32.AttachThreadInput(currentForegroundWindowThreadId, thisWindowThreadId, true);
 
 			//Set the window position
-			Win32.SetWindowPos(interopHelper.Handle, new IntPtr(0), 0, 0, 0, 0, (uint)(SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW));
+			Win32.SetWindowPos(interopHelper.Handle, new IntPtr(HWND_TOP), 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_SHOWWINDOW);
 
 			//Detach the window thread from the current window's thread
 			Win32.AttachThreadInput(currentForegroundWindowThreadId, thisWindowThreadId, false);
@@ -457,13 +457,13 @@ namespace Fusion
 				var domain = domainKey[0] == '.' ? domainKey.Substring(1) : domainKey;
 
 				// 3) each domain entry holds a SortedList in m_list whose keys are the cookie paths
-				foreach (string c in ((SortedList)domains[domainName].GetType().InvokeMember("m_list", flags, null, domains[domainName], arguments)).Keys)
+				foreach (string path in ((SortedList)domains[domainName].GetType().InvokeMember("m_list", flags, null, domains[domainName], arguments)).Keys)
 				{
 
 					// get the Cookies in the CookieCollection
-					var tmp = cookieContainer.GetCookies(new Uri("https://" + domain + c));
+					var pathCookies = cookieContainer.GetCookies(new Uri("https://" + domain + path));
 
-					foreach (System.Net.Cookie cookie in tmp)
+					foreach (System.Net.Cookie cookie in pathCookies)
 					{
 						cookies.Add(cookie);
 					}

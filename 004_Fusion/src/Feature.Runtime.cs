@@ -586,7 +586,7 @@ namespace Fusion {
 
           // The target URL comes back unchanged as a Uri; a malformed URL throws
           // UriFormatException.
-          return Task.FromResult((Uri)new Uri(targetUrl));
+          return Task.FromResult(new Uri(targetUrl));
         }
 
         /// <summary>
@@ -869,7 +869,7 @@ namespace Fusion {
           // the program.
           Win32.RegisterApplicationRestart(restartArgument, 0);
           // The recovery time becomes the ping interval in milliseconds; e.g. the one minute
-          // passed by Start2 gives 60000.
+          // passed by StartWithRecoveryAndRestart gives 60000.
           Win32.RegisterApplicationRecoveryCallback(StaticApplicationRecoveryCallback, IntPtr.Zero, (uint)recoveryTime.TotalMilliseconds, 0);
         }
       }
