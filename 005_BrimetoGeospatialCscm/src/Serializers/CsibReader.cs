@@ -250,22 +250,22 @@ namespace Brimeto.Geospatial.Cscm.Serializers {
 
       switch (type) {
         case Csib.DatumType.MOL_DCM: {
-          double a = br.ReadDouble();
-          double b = br.ReadDouble();
-          double c = br.ReadDouble();
-          Log.Write("Molodensky: {0}, {1}, {2}", a, b, c);
+          double translationX = br.ReadDouble();
+          double translationY = br.ReadDouble();
+          double translationZ = br.ReadDouble();
+          Log.Write("Molodensky: {0}, {1}, {2}", translationX, translationY, translationZ);
           break;
         }
 
         case Csib.DatumType.SEV_DCM: {
-          double a = br.ReadDouble();
-          double b = br.ReadDouble();
-          double c = br.ReadDouble();
-          double d = br.ReadDouble();
-          double e = br.ReadDouble();
-          double f = br.ReadDouble();
-          double g = br.ReadDouble();
-          Log.Write("Seven: {0}, {1}, {2}, {3}, {4}, {5}, {6}", a, b, c, d, e, f, g);
+          double translationX = br.ReadDouble();
+          double translationY = br.ReadDouble();
+          double translationZ = br.ReadDouble();
+          double rotationX = br.ReadDouble();
+          double rotationY = br.ReadDouble();
+          double rotationZ = br.ReadDouble();
+          double scale = br.ReadDouble();
+          Log.Write("Seven: {0}, {1}, {2}, {3}, {4}, {5}, {6}", translationX, translationY, translationZ, rotationX, rotationY, rotationZ, scale);
           break;
         }
 
@@ -341,8 +341,8 @@ namespace Brimeto.Geospatial.Cscm.Serializers {
         }
 
         case Csib.ProjectionType.ALBERS_PRJ: {
-          double a = br.ReadDouble();
-          double b = br.ReadDouble();
+          double northParallel = br.ReadDouble();
+          double southParallel = br.ReadDouble();
           break;
         }
 
@@ -375,9 +375,9 @@ namespace Brimeto.Geospatial.Cscm.Serializers {
           // bytes.
           byte numParallels = br.ReadByte();
           if (numParallels == 2) {
-            double a = br.ReadDouble();
-            double b = br.ReadDouble();
-            Log.Write("Lambert2Parallel: {0}, {1}", a, b);
+            double northParallel = br.ReadDouble();
+            double southParallel = br.ReadDouble();
+            Log.Write("Lambert2Parallel: {0}, {1}", northParallel, southParallel);
           } else {
             Log.Write("Lambert1Parallel");
           }
