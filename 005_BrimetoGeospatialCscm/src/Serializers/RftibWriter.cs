@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Globalization;
-using System.ComponentModel.Design;
 
 namespace Brimeto.Geospatial.Cscm.Serializers
 {
@@ -15,7 +14,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 	{
 		private string _geoDataFolder;
 		private IEnumerable<DatumTransformation> _tdTransformations;
-		private Dictionary<string, DisplacementModel> _displecemantModels;
+		private Dictionary<string, DisplacementModel> _displacementModels;
 		private Dictionary<string, string> _datumName2IdDict;
 		private Dictionary<string, string> _datumId2NameDict;
 		private Dictionary<string, double?> _datumName2RefEpoch;
@@ -28,7 +27,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 		internal RftibWriter(IComponentService componentService, string geoDataFolder)
 		{
 			_geoDataFolder = geoDataFolder;
-			_displecemantModels = componentService.ListComponents<DisplacementModel>().ToDictionary(dm => dm.ComponentID, dm => dm);
+			_displacementModels = componentService.ListComponents<DisplacementModel>().ToDictionary(dm => dm.ComponentID, dm => dm);
 			_tdTransformations = componentService.ListComponents<DatumTransformation>().Where(dt => dt.TransformationType == TransformationType.TimeDependent);
 			var datums = componentService.ListComponents<Datum>().Where(d => d.IsDynamic);
 			_datumName2IdDict = datums.ToDictionary(d => d.Name, d => d.ComponentID);
@@ -39,9 +38,9 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 		internal sbyte[] GetRFTIB(Datum from, Datum to)
 		{
 			DisplacementModel dmFrom = (from.DisplacementModelIDs != null && from.DisplacementModelIDs.Count > 0) ?
-				_displecemantModels[from.DisplacementModelIDs[0]] : null;
+				_displacementModels[from.DisplacementModelIDs[0]] : null;
 			DisplacementModel dmTo = (to.DisplacementModelIDs != null && to.DisplacementModelIDs.Count > 0) ?
-				_displecemantModels[to.DisplacementModelIDs[0]] : null;
+				_displacementModels[to.DisplacementModelIDs[0]] : null;
 			DisplacementModel displacement = (dmTo == null) ? dmFrom : dmTo;
 			DisplacementModelPosition dmPosition =
 				displacement == dmFrom ? DisplacementModelPosition.From :
@@ -75,40 +74,40 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 		List<DatumTransformation> FindTransformationChain(string fromDatumName, string toDatumName)
 		{
 			//Find ALL possible transformation paths from source to target datums
-			var path2 = new Dictionary<string, List<string>>();
+			var linkedDatums = new Dictionary<string, List<string>>();
 			foreach (var td in _tdTransformations)
 			{
-				var fromDatumId = _datumId2NameDict[td.FromDatumID];
-				var toDatumId = _datumId2NameDict[td.ToDatumID];
-				if (!path2.ContainsKey(fromDatumId))
+				var sourceName = _datumId2NameDict[td.FromDatumID];
+				var targetName = _datumId2NameDict[td.ToDatumID];
+				if (!linkedDatums.ContainsKey(sourceName))
 				{
-					path2.Add(fromDatumId, new List<string>());
+					linkedDatums.Add(sourceName, new List<string>());
 				}
-				if (!path2.ContainsKey(toDatumId))
+				if (!linkedDatums.ContainsKey(targetName))
 				{
-					path2.Add(toDatumId, new List<string>());
+					linkedDatums.Add(targetName, new List<string>());
 				}
-				if (!path2[fromDatumId].Contains(toDatumId))
+				if (!linkedDatums[sourceName].Contains(targetName))
 				{
-					path2[fromDatumId].Add(toDatumId);
+					linkedDatums[sourceName].Add(targetName);
 				}
 
-				if (!path2[toDatumId].Contains(fromDatumId))
+				if (!linkedDatums[targetName].Contains(sourceName))
 				{
-					path2[toDatumId].Add(fromDatumId);
+					linkedDatums[targetName].Add(sourceName);
 				}
 			}
 
-			if (!path2.ContainsKey(fromDatumName) || !path2.ContainsKey(toDatumName))
+			if (!linkedDatums.ContainsKey(fromDatumName) || !linkedDatums.ContainsKey(toDatumName))
 			{
 				// A datum with no time-dependent transformation is on no path.
 				return null;
 			}
-			string startDatum = path2[fromDatumName].Count < path2[toDatumName].Count ? fromDatumName : toDatumName;
+			string startDatum = linkedDatums[fromDatumName].Count < linkedDatums[toDatumName].Count ? fromDatumName : toDatumName;
 			string endDatum = startDatum == fromDatumName ? toDatumName : fromDatumName;
 			Trace.WriteLine(string.Format("find transformations from from {0} to {1}", startDatum, endDatum));
 			var allPaths = new List<List<string>>();
-			foreach (var datum in path2[startDatum])
+			foreach (var datum in linkedDatums[startDatum])
 			{
 				allPaths.Add(new List<string> { datum });
 			}
@@ -126,7 +125,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 				var newPaths = new List<List<string>>();
 				foreach (var path in allPaths)
 				{
-					var datums = path2[path.Last()];
+					var datums = linkedDatums[path.Last()];
 					foreach (var datum in datums.Skip(1))
 					{
 						var newPath = new List<string>(path) { datum };
