@@ -681,15 +681,15 @@ namespace Brimeto.Geospatial.Cscm
             plateGmlStream.Seek(0, SeekOrigin.Begin);
             using (var tReader = new TectonicPlateReader())
             {
-               var plateComponnet = tReader.ReadTectonicPlate(plateGmlStream);
-               plateComponnet.ComponentID = aoi.AreaID = plateComponnet.Extents.AreaID;
-               plateComponnet.Extents.PolygonFileName = fileName;
-               plateComponnet.DisplayName = plateComponnet.Name;
-               plateComponnet.FileName = fileName;
-               aoi.Name = plateComponnet.Extents.AreaName;
+               var plateComponent = tReader.ReadTectonicPlate(plateGmlStream);
+               plateComponent.ComponentID = aoi.AreaID = plateComponent.Extents.AreaID;
+               plateComponent.Extents.PolygonFileName = fileName;
+               plateComponent.DisplayName = plateComponent.Name;
+               plateComponent.FileName = fileName;
+               aoi.Name = plateComponent.Extents.AreaName;
                aoi.GMLPolygon = tReader.ReadBoundingPolygon(plateGmlStream);
                SaveAreasOfInterest(new[] { aoi });
-               SaveComponents(new[] { plateComponnet }, comment, modifiedBy);
+               SaveComponents(new[] { plateComponent }, comment, modifiedBy);
             }
          }
       }
@@ -833,15 +833,15 @@ namespace Brimeto.Geospatial.Cscm
             var aois = new List<AreaOfInterest>();
 
             //Enumerate the datums by their polygon files - each of these is a different tectonic plate polygon file.
-            foreach (var epoch in dws.GroupBy(gg => gg.Extents.PolygonFileName))
+            foreach (var plateDatums in dws.GroupBy(gg => gg.Extents.PolygonFileName))
             {
-               var filePath = LocateFile(epoch.Key);
+               var filePath = LocateFile(plateDatums.Key);
                if (File.Exists(filePath))
                {
                   var gmlPolygon = File.ReadAllText(filePath);
-                  var extents = epoch.First().Extents;
+                  var extents = plateDatums.First().Extents;
                   // The area is named by its source id, and only datums whose area was stored point at it.
-                  foreach (var d in epoch)
+                  foreach (var d in plateDatums)
                      d.Extents.AreaID = extents.SourceID;
                   aois.Add(new AreaOfInterest { Name = extents.AreaName, AreaID = extents.AreaID, GMLPolygon = gmlPolygon });
                }
