@@ -244,27 +244,27 @@ namespace Brimeto.Geospatial.Cscm.Serializers
             bool isNegative = (angle < 0);
             if (isNegative) angle *= -1;
 
-            int i = (int)angle;
-            angle -= i;
+            int degrees = (int)angle;
+            angle -= degrees;
             angle *= 60;
 
-            int j = (int)angle;
-            angle -= j;
+            int minutes = (int)angle;
+            angle -= minutes;
             double rseconds = Math.Round(angle * 60d, 2);
             if (rseconds == 60)
             {
-                j += 1;
+                minutes += 1;
                 rseconds = 0;
             }
-            if (j == 60)
+            if (minutes == 60)
             {
-                i += 1;
-                j = 0;
+                degrees += 1;
+                minutes = 0;
             }
 
             string sign = isNegative ? "-" : "";
 
-            return sign + string.Format(CultureInfo.InvariantCulture, "{0:#0} {1:00} {2:00.##}", i, j, rseconds);
+            return sign + string.Format(CultureInfo.InvariantCulture, "{0:#0} {1:00} {2:00.##}", degrees, minutes, rseconds);
         }
     }
 }

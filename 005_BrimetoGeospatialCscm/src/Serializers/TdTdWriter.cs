@@ -172,22 +172,22 @@ namespace Brimeto.Geospatial.Cscm.Serializers
             bool isNegative = angle < 0;
             if (isNegative) angle *= -1;
 
-            int i = (int)angle;
-            angle = (angle - i) * 60;
-            int j = (int)angle;
-            double rseconds = Math.Round((angle - j) * 60d, 2);
+            int degrees = (int)angle;
+            angle = (angle - degrees) * 60;
+            int minutes = (int)angle;
+            double rseconds = Math.Round((angle - minutes) * 60d, 2);
             if (rseconds == 60)
             {
-                j += 1;
+                minutes += 1;
                 rseconds = 0;
             }
-            if (j == 60)
+            if (minutes == 60)
             {
-                i += 1;
-                j = 0;
+                degrees += 1;
+                minutes = 0;
             }
 
-            return (isNegative ? "-" : "") + string.Format(CultureInfo.InvariantCulture, "{0:#0} {1:00} {2:00.##}", i, j, rseconds);
+            return (isNegative ? "-" : "") + string.Format(CultureInfo.InvariantCulture, "{0:#0} {1:00} {2:00.##}", degrees, minutes, rseconds);
         }
     }
 }
