@@ -75,7 +75,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 						bw.Write(_nullByte); // no Helmert parameters
 						bw.Write(addGeoid);
 						bw.Write(_nullByte); // unitScale
-						bw.Write(horizontal.HasValue ? (double)(int)horizontal.Value : 0.0);
+						bw.Write(horizontal.HasValue ? (double)horizontal.Value : 0.0);
 						WriteProjection(bw, zone);
 					}
 
