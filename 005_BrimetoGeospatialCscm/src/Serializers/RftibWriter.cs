@@ -226,7 +226,7 @@ namespace Brimeto.Geospatial.Cscm.Serializers
 						{
 							WriteString(bw, null);
 							bw.Write(0U); // flags
-							bw.Write((byte)0); // type
+							bw.Write((byte)DisplacementType.Unknown); // type
 							bw.Write(0.0); // min epoch
 							bw.Write(0.0); // max epoch
 							bw.Write(0.0); // min lat
