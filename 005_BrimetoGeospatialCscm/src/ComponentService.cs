@@ -170,17 +170,17 @@ namespace Brimeto.Geospatial.Cscm
                   case Geoid g:
                      return new[] { g.GridFileName };
                   case DatumTransformation dt:
-                     var ary = dt.Parameters.Where(kv => DatumTransformation.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
+                     var transformationFiles = dt.Parameters.Where(kv => DatumTransformation.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
                      if (!string.IsNullOrEmpty(dt.RtdFileName))
-                        ary = ary.Concat(new[] { dt.RtdFileName }).ToArray();
+                        transformationFiles = transformationFiles.Concat(new[] { dt.RtdFileName }).ToArray();
                      if (!string.IsNullOrEmpty(dt.CombinedDatumGrid))
-                        ary = ary.Concat(new[] { dt.CombinedDatumGrid }).ToArray();
-                     return ary;
+                        transformationFiles = transformationFiles.Concat(new[] { dt.CombinedDatumGrid }).ToArray();
+                     return transformationFiles;
                   case Zone z:
-                     var ary2 = z.Parameters.Where(kv => Zone.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
+                     var zoneFiles = z.Parameters.Where(kv => Zone.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
                      if (!string.IsNullOrEmpty(z.SnakeGridFile))
-                        ary2 = ary2.Concat(new[] { z.SnakeGridFile }).ToArray();
-                     return ary2;
+                        zoneFiles = zoneFiles.Concat(new[] { z.SnakeGridFile }).ToArray();
+                     return zoneFiles;
                   case DisplacementModel dm:
                      return new[] { dm.FileName };
                }
