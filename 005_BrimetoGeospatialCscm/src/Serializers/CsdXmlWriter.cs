@@ -133,10 +133,10 @@ namespace Brimeto.Geospatial.Cscm.Serializers
                     AddSimpleNode("Name", zonegroup.Name, zg);
                     AddSimpleNode("SystemID", Component.BaseID(zonegroup.ComponentID), zg);
 
-                    XmlElement zones0 = doc.CreateElement("Zones"); zg.AppendChild(zones0);
+                    XmlElement zonesElement = doc.CreateElement("Zones"); zg.AppendChild(zonesElement);
                     foreach (Zone z in zones.Where(z => z.ZoneGroupID == zonegroup.ComponentID))
                     {
-                        XmlElement zone = doc.CreateElement("Zone"); zones0.AppendChild(zone);
+                        XmlElement zone = doc.CreateElement("Zone"); zonesElement.AppendChild(zone);
 
                         AddSimpleNode("Name", z.Name, zone);
                         AddSimpleNode("Type", z.ProjectionType.ToString(), zone);
