@@ -170,17 +170,17 @@ namespace Brimeto.Geospatial.Cscm
                   case Geoid g:
                      return new[] { g.GridFileName };
                   case DatumTransformation dt:
-                     var ary = dt.Parameters.Where(kv => DatumTransformation.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
+                     var transformationFiles = dt.Parameters.Where(kv => DatumTransformation.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
                      if (!string.IsNullOrEmpty(dt.RtdFileName))
-                        ary = ary.Concat(new[] { dt.RtdFileName }).ToArray();
+                        transformationFiles = transformationFiles.Concat(new[] { dt.RtdFileName }).ToArray();
                      if (!string.IsNullOrEmpty(dt.CombinedDatumGrid))
-                        ary = ary.Concat(new[] { dt.CombinedDatumGrid }).ToArray();
-                     return ary;
+                        transformationFiles = transformationFiles.Concat(new[] { dt.CombinedDatumGrid }).ToArray();
+                     return transformationFiles;
                   case Zone z:
-                     var ary2 = z.Parameters.Where(kv => Zone.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
+                     var zoneFiles = z.Parameters.Where(kv => Zone.FilePropertyNames.Contains(kv.Key) && !string.IsNullOrEmpty(kv.Value)).Select(kv => kv.Value).ToArray();
                      if (!string.IsNullOrEmpty(z.SnakeGridFile))
-                        ary2 = ary2.Concat(new[] { z.SnakeGridFile }).ToArray();
-                     return ary2;
+                        zoneFiles = zoneFiles.Concat(new[] { z.SnakeGridFile }).ToArray();
+                     return zoneFiles;
                   case DisplacementModel dm:
                      return new[] { dm.FileName };
                }
@@ -681,15 +681,15 @@ namespace Brimeto.Geospatial.Cscm
             plateGmlStream.Seek(0, SeekOrigin.Begin);
             using (var tReader = new TectonicPlateReader())
             {
-               var plateComponnet = tReader.ReadTectonicPlate(plateGmlStream);
-               plateComponnet.ComponentID = aoi.AreaID = plateComponnet.Extents.AreaID;
-               plateComponnet.Extents.PolygonFileName = fileName;
-               plateComponnet.DisplayName = plateComponnet.Name;
-               plateComponnet.FileName = fileName;
-               aoi.Name = plateComponnet.Extents.AreaName;
+               var plateComponent = tReader.ReadTectonicPlate(plateGmlStream);
+               plateComponent.ComponentID = aoi.AreaID = plateComponent.Extents.AreaID;
+               plateComponent.Extents.PolygonFileName = fileName;
+               plateComponent.DisplayName = plateComponent.Name;
+               plateComponent.FileName = fileName;
+               aoi.Name = plateComponent.Extents.AreaName;
                aoi.GMLPolygon = tReader.ReadBoundingPolygon(plateGmlStream);
                SaveAreasOfInterest(new[] { aoi });
-               SaveComponents(new[] { plateComponnet }, comment, modifiedBy);
+               SaveComponents(new[] { plateComponent }, comment, modifiedBy);
             }
          }
       }
@@ -833,15 +833,15 @@ namespace Brimeto.Geospatial.Cscm
             var aois = new List<AreaOfInterest>();
 
             //Enumerate the datums by their polygon files - each of these is a different tectonic plate polygon file.
-            foreach (var epoch in dws.GroupBy(gg => gg.Extents.PolygonFileName))
+            foreach (var plateDatums in dws.GroupBy(gg => gg.Extents.PolygonFileName))
             {
-               var filePath = LocateFile(epoch.Key);
+               var filePath = LocateFile(plateDatums.Key);
                if (File.Exists(filePath))
                {
                   var gmlPolygon = File.ReadAllText(filePath);
-                  var extents = epoch.First().Extents;
+                  var extents = plateDatums.First().Extents;
                   // The area is named by its source id, and only datums whose area was stored point at it.
-                  foreach (var d in epoch)
+                  foreach (var d in plateDatums)
                      d.Extents.AreaID = extents.SourceID;
                   aois.Add(new AreaOfInterest { Name = extents.AreaName, AreaID = extents.AreaID, GMLPolygon = gmlPolygon });
                }
