@@ -39,8 +39,7 @@ public sealed class BufferedTraceListener : TraceListener {
             // Drops the oldest entry when the queue already holds BufferSize, so at 1000 it stays
             // at 1000; a BufferSize of zero or less still keeps one entry.
             if (rawEventBuffer.Count > BufferSize - 1) {
-                String oldest = string.Empty;
-                rawEventBuffer.TryDequeue(out oldest);
+                rawEventBuffer.TryDequeue(out _);
             }
             // Each entry ends with the newline added by AppendLine.
             rawEventBuffer.Enqueue(rawEventBuilder.ToString());
